@@ -1,0 +1,15 @@
+using Xamarin.Forms.Xaml;
+
+namespace Warehouse.Pages.Inventory
+{
+    [XamlFilePath("Pages/Inventory/ActionBar.xaml")]
+    public partial class ActionBar : Xamarin.Forms.ContentView
+    {
+        public ActionBar()
+        {
+            // Builds the buttons declared in ActionBar.xaml; their bindings expect an
+            // InventoryViewModel.
+            InitializeComponent();
+        }
+    }
+}

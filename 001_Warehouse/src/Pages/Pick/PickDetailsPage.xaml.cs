@@ -1,0 +1,45 @@
+using SlideOverKit;
+using System.ComponentModel;
+using Warehouse.Events;
+using Warehouse.Helpers;
+using Warehouse.Pages.Common;
+using Warehouse.Pages.Pick;
+using Warehouse.ViewModels.Pick;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Warehouse.Pages.Pick
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PickDetailsPage : MenuContainerPage
+    {
+        public PickDetailsPage()
+        {
+            InitializeComponent();
+
+            ((ContentPage)this).SetupIPhoneXBorders(false);
+            SetupRightSideMenu<DocumentSideMenu>();
+            QuantityPanel.PropertyChanged += OnQuantityPanelPropertyChanged;
+        }
+
+        public void OnShowMenuButtonClicked(object sender, System.EventArgs args)
+        {
+            if (SlideMenu.IsShown)
+            {
+                HideMenu();
+                return;
+            }
+
+            ShowMenu();
+        }
+
+        void OnQuantityPanelPropertyChanged(object sender, PropertyChangedEventArgs evt)
+        {
+            if (evt.PropertyName == nameof(QuantityPanel.IsVisible))
+            {
+                ContentPage page = this as ContentPage;
+                page.SetupIPhoneXBorders(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Warehouse.ViewModels.CycleCount;
+using Warehouse.ViewModels.SalesOrder;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Xamarin.Essentials;
+using Warehouse.Common.ErrorCapturer;
+using Warehouse.Helpers;
+
+namespace Warehouse.Pages.SalesOrder
+{
+    public partial class SalesOrderListPage : ContentPage
+    {
+        public SalesOrderListPage()
+        {
+            InitializeComponent();
+
+            // The navigation bar stays visible, since the title and barcode toolbar item appear
+            // there.
+            this.SetupIPhoneXBorders(hasHiddenNavigationBar: false);
+
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using Warehouse.Services.Nav.Base;
+
+namespace Warehouse.Services.Nav.OData.Models.Sales
+{
+    /// <summary>
+    /// Sales return line; received quantities, with the same subline and lot/serial rules as other
+    /// lines.
+    /// </summary>
+    public class WHSSalesReturnLine : ISyncNavModel
+    {
+        public string No { get; set; }
+        public int IntDocType => 6;
+
+        public int LineNo { get; set; }
+        public string LocationCode { get; set; }
+
+        public string QuestionnaireCode { get; set; }
+
+        public int IntQuestionnaireStatus => 0;
+
+        public string BinCode { get; set; }
+
+        public string ItemNo { get; set; }
+
+        public string VariantCode { get; set; }
+
+        public decimal Quantity { get; set; }
+
+        public string UnitOfMeasureCode { get; set; }
+
+        public decimal QtyPerUnitOfMeasure { get; set; }
+
+        public string Description1 { get; set; }
+
+        public string Description2 { get; set; }
+
+        public string Description => (Description1 + " " + Description2).Trim();
+
+        public string ExtraInfo { get; set; }
+
+        public int Sorting => LineNo;
+
+        private decimal _qtyOutstanding;
+
+        public decimal QtyOutstanding
+        {
+            // A positive QtyReserved replaces the stored outstanding quantity on read.
+            get { return QtyReserved > 0 ? QtyReserved : _qtyOutstanding; }
+            set { _qtyOutstanding = value; }
+        }
+
+        public decimal MaxQuantity => QtyOutstanding;
+
+        public decimal QtyReserved { get; set; }
+
+        public decimal QtyToReceive { get; set; }
+
+        public decimal QtyReceived { get; set; }
+
+        public decimal TotalQtyRead { get; set; }
+
+        public string AssignedLotNo { get; set; }
+        public string AssignedSerialNo { get; set; }
+
+        public string SelectedLotNo { get; set; }
+        public string SelectedSerialNo { get; set; }
+        public string SelectedBinCode { get; set; }
+
+        public string SelectedLicensePlateId { get; set; } = "";
+
+        /// <summary>
+        /// Selected lot wins over assigned; result is never null.
+        /// </summary>
+        public string LotNo => !string.IsNullOrEmpty(SelectedLotNo) ? SelectedLotNo : AssignedLotNo ?? "";
+
+        public string SerialNo => !string.IsNullOrEmpty(SelectedSerialNo)
+            ? SelectedSerialNo
+            : AssignedSerialNo ?? "";
+
+        public bool LockedLotNo => !string.IsNullOrEmpty(AssignedLotNo);
+        public bool LockedSerialNo => !string.IsNullOrEmpty(AssignedSerialNo);
+
+        public int ServerEntryNo { get; set; }
+        public string EntryNoGuid { get; set; }
+        public int SublineNo { get; set; }
+        public bool HasSublines { get; set; }
+
+
+        /// <summary>
+        /// Reserved lines complete when QtyToReceive equals the reservation; otherwise counted must
+        /// equal outstanding exactly.
+        /// </summary>
+        public bool Completed => QtyReserved > 0 ? QtyReserved == QtyToReceive : TotalQtyRead == QtyOutstanding;
+
+        public string ParentLineId => !IsParent ? DefaultLineId : null;
+        /// <summary>
+        /// An empty or default-matching EntryNoGuid makes a parent line; null does not.
+        /// </summary>
+        public bool IsParent => EntryNoGuid == DefaultLineId || EntryNoGuid == "";
+        public string DefaultLineId => $"{No}:{LineNo}:{AssignedLotNo}:{AssignedSerialNo}";
+
+        public string GetSingleNavId()
+        {
+            // Falls back to No:LineNo:Lot:Serial when no EntryNoGuid is set.
+            return !string.IsNullOrEmpty(EntryNoGuid) ? EntryNoGuid : DefaultLineId;
+        }
+    }
+}
