@@ -1,0 +1,70 @@
+// Stand-in for Mono.Android's Android.Content.Context: the phone's context, with broadcast registration and delivery.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Android.Content
+{
+    public abstract class Context
+    {
+        static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
+
+        public virtual Context ApplicationContext => Android.App.Application.Context;
+
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (Receivers)
+            {
+                Receivers.Add((receiver, filter));
+            }
+            return null;
+        }
+
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (Receivers)
+            {
+                Receivers.RemoveAll(r => r.Receiver == receiver);
+            }
+        }
+
+        /// <summary>Delivers the intent asynchronously, on the UI thread, to every receiver whose filter has its action.</summary>
+        public virtual void SendBroadcast(Intent intent)
+        {
+            Android.App.Application.SynchronizationContext.Post(_ =>
+            {
+                List<BroadcastReceiver> targets;
+                lock (Receivers)
+                {
+                    targets = Receivers.Where(r => r.Filter.HasAction(intent.Action)).Select(r => r.Receiver).ToList();
+                }
+                foreach (var receiver in targets)
+                {
+                    receiver.OnReceive(this, intent);
+                }
+            }, null);
+        }
+    }
+
+    public abstract class BroadcastReceiver
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    public class IntentFilter
+    {
+        readonly List<string> _actions = new List<string>();
+
+        public IntentFilter()
+        {
+        }
+
+        public IntentFilter(string action)
+        {
+            AddAction(action);
+        }
+
+        public void AddAction(string action) => _actions.Add(action);
+
+        public bool HasAction(string action) => _actions.Contains(action);
+    }
+}
