@@ -43,7 +43,7 @@ namespace Warehouse
         /// </summary>
         public static AddUnitOnBarcodeOption AddingUnitsOnBarcode
         {
-            get { return (AddUnitOnBarcodeOption)Preferences.Get("AddingUnitsOnBarcode", (int)AddUnitOnBarcodeOption.AddUnit); }
+            get { return (AddUnitOnBarcodeOption)Preferences.Get("AddingUnitsOnBarcode", (int)AddUnitOnBarcodeOption.Always); }
             set { Preferences.Set("AddingUnitsOnBarcode", (int)value); }
         }
         /// <summary>
@@ -51,7 +51,7 @@ namespace Warehouse
         /// </summary>
         public static BarcodeAlertOption BarcodeAlert
         {
-            get { return (BarcodeAlertOption)Preferences.Get("BarcodeAlert", (int)BarcodeAlertOption.False); }
+            get { return (BarcodeAlertOption)Preferences.Get("BarcodeAlert", (int)BarcodeAlertOption.Beep); }
             set { Preferences.Set("BarcodeAlert", (int)value); }
         }
         /// <summary>
@@ -130,7 +130,7 @@ namespace Warehouse
         /// </summary>
         private static NavVersionId NavVersion
         {
-            get { return (NavVersionId)Preferences.Get("NavVersion", (int)NavVersionId.Default); }
+            get { return (NavVersionId)Preferences.Get("NavVersion", (int)NavVersionId.BC); }
             set { Preferences.Set("NavVersion", (int)value); }
         }
         private static RemoteServerTypeId RemoteServerType

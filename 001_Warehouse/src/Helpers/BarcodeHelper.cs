@@ -232,7 +232,7 @@ namespace Warehouse.Helpers
 		/// </summary>
 		public static decimal AddQuantity(decimal currentValue, decimal qtyPerUnitOfMeasure, Barcode barcode, bool serialsCanGoOverOne = false)
 		{
-			if (AppSettings.AddingUnitsOnBarcode == AddUnitOnBarcodeOption.Off)
+			if (AppSettings.AddingUnitsOnBarcode == AddUnitOnBarcodeOption.None)
 			{
 				return currentValue;
 			}

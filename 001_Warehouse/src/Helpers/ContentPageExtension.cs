@@ -3,6 +3,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
+using Application = Xamarin.Forms.Application;
+using VisualElement = Xamarin.Forms.VisualElement;
 
 namespace Warehouse.Helpers
 {

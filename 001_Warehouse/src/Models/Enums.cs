@@ -9,7 +9,9 @@ namespace Warehouse.Models
         BC,
         DEMO,
         Online,
-        OnPremise
+        OnPremise,
+        NOPREF,
+        Default = NOPREF
     }
 
     public enum LanguageId

@@ -1021,7 +1021,7 @@ namespace Warehouse.ViewModels
         protected async Task RefreshFromServer()
         {
             IsRefreshing = true;
-            if (await _docHelper.DownloadDataFromServer(SelectedDocument, refresh: true))
+            if (await _docHelper.DownloadDataFromServer(SelectedDocument, force: true))
                 RefreshList();
             IsRefreshing = false;
         }
@@ -1059,7 +1059,7 @@ namespace Warehouse.ViewModels
             // The selection is cleared before sending, because sending may replace or delete the
             // line objects.
             SelectedLine = null;
-            var sentToServer = await _docHelper.SendToServer(SelectedDocument, post, forceClose: true);
+            var sentToServer = await _docHelper.SendToServer(SelectedDocument, post);
             var posted = post && sentToServer;
             // After a successful post the page closes if no lines are left or the document is no
             // longer assigned to this user. Otherwise the full list is shown again.
@@ -1369,8 +1369,8 @@ namespace Warehouse.ViewModels
             }
             // Tells the empty view whether the document has no lines at all or the filter simply
             // matched none. This is based on the unfiltered query.
-            EmptyListType = _docHelper.GetQueryFor(SelectedDocument).Any() ? EmptyListType.FilterWithoutResults
-                                                                           : EmptyListType.NoLinesAdded;
+            EmptyListType = _docHelper.GetQueryFor(SelectedDocument).Any() ? EmptyListType.SelectedFilters
+                                                                           : EmptyListType.Default;
 
         }
 
@@ -1728,7 +1728,7 @@ namespace Warehouse.ViewModels
 
             // When no parent is given, the first matching parent is searched. Tracking is ignored
             // if this screen can't specify it.
-            parentLine ??= _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, onlyByItem: !CanSpecifyTracking, workWithMultipleBins: MultipleBinsPerLine, ActionTypeFilter);
+            parentLine ??= _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
             if (parentLine == null || !BarcodeHelper.CanAddQuantityToLine(parentLine, barcode))
                 return null;
 
@@ -1897,7 +1897,7 @@ namespace Warehouse.ViewModels
             if (mainline != null)
             {
 
-                mainline.UpdateQuestionnaireStatus(recalculateAll: false);
+                mainline.UpdateQuestionnaireStatus(onlyIfUnknown: true);
                 _lineHelper.UpdateCompletedStatus(mainline);
                 // Collapsing runs last, after quantity, questionnaire and completed status are
                 // settled for the parent.
@@ -2179,7 +2179,7 @@ namespace Warehouse.ViewModels
         {
             // The first check matches tracking exactly. The second, further down, ignores tracking
             // to decide which error applies.
-            if (!_docHelper.ContainsItem(SelectedDocument, barcode, ignoreTracking: false, ActionTypeFilter))
+            if (!_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: true, ActionTypeFilter))
             {
                 AlertHelper.ShowError(WarehouseStrings.ProductNotFound);
                 return;
@@ -2197,7 +2197,7 @@ namespace Warehouse.ViewModels
 
             var line = FindOrCreateLineFor(barcode);
 
-            if (line == null && !_docHelper.ContainsItem(SelectedDocument, barcode, ignoreTracking: true, ActionTypeFilter))
+            if (line == null && !_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: false, ActionTypeFilter))
                 AlertHelper.ShowError(CanSpecifyTracking && _docHelper.IsQuantityForItemCompleted(SelectedDocument, barcode, ActionTypeFilter) ? WarehouseStrings.NoMore : WarehouseStrings.TrackingNumberNotFound);
 
             // The line is looked up again in the rebuilt collection, because the instance on
@@ -2212,7 +2212,7 @@ namespace Warehouse.ViewModels
 
         protected LN FindOrCreateLineFor(Barcode barcode)
         {
-            var parentLine = _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, onlyByItem: !CanSpecifyTracking, workWithMultipleBins: MultipleBinsPerLine, ActionTypeFilter);
+            var parentLine = _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
             var editLineFromBarcode = CanEditLineFromBarcode(parentLine, barcode);
             // Without subline support or a match, or when the parent can take the tracking
             // directly, the parent itself is used.
@@ -2330,7 +2330,7 @@ namespace Warehouse.ViewModels
             // The warning fires only when crossing the outstanding amount, not again on later
             // increases.
             if (originalQuantity <= line.QtyOutstanding && line.SelectedQuantity > line.QtyOutstanding)
-                AlertHelper.ShowWarning(WarehouseStrings.ExcessQuantityEntered, showActivityIndicator: false);
+                AlertHelper.ShowWarning(WarehouseStrings.ExcessQuantityEntered);
         }
 
         protected virtual bool CanChangeQuantity(LN line, bool showError)
@@ -2593,7 +2593,7 @@ namespace Warehouse.ViewModels
             }
 
             // Stock already used by other lines of this document in this bin is subtracted.
-            var handledQty = _docHelper.GetConsumedQuantityBase(SelectedDocument, line, binCode);
+            var handledQty = _docHelper.GetConsumedQuantityBase(SelectedDocument, line, binCode, licensePlateId);
             var binQty = GetStockAvailableInBin(SelectedLine, binCode, licensePlateId, out thereIsStockForItem);
 
             // A factor of 0 is treated as 1 to avoid dividing by zero.
@@ -2702,7 +2702,7 @@ namespace Warehouse.ViewModels
                 UpdateHasContentsPropertyForLicensePlate(SelectedLine.SelectedLicensePlateId);
             }
 
-            SelectedLine.UpdateQuestionnaireStatus(recalculateAll: true);
+            SelectedLine.UpdateQuestionnaireStatus(onlyIfUnknown: false);
             _lineHelper.UpdateCompletedStatus(ParentLine ?? SelectedLine);
         }
 

@@ -113,7 +113,7 @@ namespace Warehouse.ViewModels
 
         public ICommand LoginCommand => new AsyncCommand(Login, (t) => ControlsEnabled);
         public ICommand LogIntoMicrosoft365Command => new AsyncCommand(O365Login, t => ControlsEnabled);
-        public ICommand RestoreCredentialsCommand => new Command(RestoreCredentials, () => ControlsEnabled);
+        public ICommand RestoreCredentialsCommand => new Xamarin.Forms.Command(RestoreCredentials, () => ControlsEnabled);
         public ICommand GoToSettingsCommand => new AsyncCommand(GoToSettings, (t) => ControlsEnabled);
         public ICommand ClearCredentialsCommand => new AsyncCommand(ClearCredentials, (t) => ControlsEnabled);
         public ICommand GoToConnectionSetupCommand => new AsyncCommand(OpenConnectionWizard, (t) => ControlsEnabled);
@@ -346,7 +346,7 @@ namespace Warehouse.ViewModels
             ADALAuthentication adal = ADALAuthentication.Instance;
             AuthenticationResultCode result = await adal.Login();
 
-            if (result == AuthenticationResultCode.OK)
+            if (result == AuthenticationResultCode.Succesfull)
             {
                 // The Microsoft 365 account name becomes the username; the password stays empty
                 // because the token is used instead.

@@ -94,7 +94,7 @@ namespace Warehouse.Pages.Common
                 TrackingInfo.SetBinding(IsVisibleProperty, nameof(IDocumentLine.HasTracking));
                 // Binding the row's own property to the line's plate ID lets a plate change run
                 // the visibility update. This happens only when the context is a document line.
-                SetBinding(LicensePlateIdProperty, nameof(IDocumentLine.SelectedLicensePlateId));
+                this.SetBinding(LicensePlateIdProperty, nameof(IDocumentLine.SelectedLicensePlateId));
             }
 
             base.OnBindingContextChanged();

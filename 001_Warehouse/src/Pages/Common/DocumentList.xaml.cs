@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Warehouse.Pages.Common
 {
-    [XamlFilePath("Pages/Common/DocumentList.xaml")]
     public partial class DocumentList : ContentView
     {
         public DocumentList()

@@ -12,7 +12,7 @@ namespace Warehouse.Pages.Common
                 "Message",
                 typeof(string),
                 typeof(EmptyList),
-                Resources.WarehouseStrings.EmptyListScanItemToStart,
+                Warehouse.Resources.WarehouseStrings.EmptyListScanItemToStart,
                 BindingMode.OneWay);
         
         public string Message

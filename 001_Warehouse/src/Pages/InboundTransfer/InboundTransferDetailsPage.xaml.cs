@@ -21,7 +21,7 @@ namespace Warehouse.Pages.InboundTransfer
         {
             InitializeComponent();
 
-            this.SetupIPhoneXBorders(forceBorderUpdate: false);
+            this.SetupIPhoneXBorders(false);
 
             this.SetupRightSideMenu<DocumentSideMenu>();
 
@@ -46,7 +46,7 @@ namespace Warehouse.Pages.InboundTransfer
             // Only visibility changes re-run the border setup; other panel property changes are
             // ignored.
             if (evt.PropertyName == nameof(DocumentQuantityPanel.IsVisible))
-                this.SetupIPhoneXBorders(forceBorderUpdate: false);
+                this.SetupIPhoneXBorders(false);
         }
         #endregion
     }

@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Warehouse.Pages.Inventory
 {
-    [XamlFilePath("Pages/Inventory/ActionBar.xaml")]
     public partial class ActionBar : Xamarin.Forms.ContentView
     {
         public ActionBar()

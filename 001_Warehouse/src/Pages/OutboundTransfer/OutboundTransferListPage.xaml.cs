@@ -13,7 +13,7 @@ namespace Warehouse.Pages.OutboundTransfer
             InitializeComponent();
 
             // Runs after InitializeComponent, so the page's XAML content already exists.
-            this.SetupIPhoneXBorders(FullwidthRefreshSpace: false);
+            this.SetupIPhoneXBorders(false);
         }
     }
 }

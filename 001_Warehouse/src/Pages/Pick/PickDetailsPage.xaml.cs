@@ -18,7 +18,7 @@ namespace Warehouse.Pages.Pick
             InitializeComponent();
 
             ((ContentPage)this).SetupIPhoneXBorders(false);
-            SetupRightSideMenu<DocumentSideMenu>();
+            this.SetupRightSideMenu<DocumentSideMenu>();
             QuantityPanel.PropertyChanged += OnQuantityPanelPropertyChanged;
         }
 

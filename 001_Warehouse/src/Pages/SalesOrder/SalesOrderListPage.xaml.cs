@@ -16,7 +16,7 @@ namespace Warehouse.Pages.SalesOrder
 
             // The navigation bar stays visible, since the title and barcode toolbar item appear
             // there.
-            this.SetupIPhoneXBorders(hasHiddenNavigationBar: false);
+            this.SetupIPhoneXBorders(false);
 
         }
     }

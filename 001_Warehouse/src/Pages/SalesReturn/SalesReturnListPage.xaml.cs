@@ -17,7 +17,7 @@ namespace Warehouse.Pages.SalesReturn
         public SalesReturnListPage()
         {
             InitializeComponent();
-            this.SetupIPhoneXBorders(ignoreBottom: false);
+            this.SetupIPhoneXBorders(false);
         }
     }
 }

@@ -43,7 +43,7 @@ namespace Warehouse.Services.Nav
                 }
 
                 _getDefaultFilters = value;
-                OnPropertyChanged(nameof(GetDefaultFilters));
+                InvokePropertyChanged(nameof(GetDefaultFilters));
             }
         }
 

@@ -1590,7 +1590,7 @@ namespace Warehouse.Services.Nav
 
             // Tracking lines are added without a cleanup pass; the plain line download above
             // already removed old lines of this document.
-            await helper.Download(filters, syncService: trackingService);
+            await helper.Download(filters, svc: trackingService);
         }
 
         private async Task DoDownloadLicensePlateLines<LN>(string headerNo, WarehouseDocType docType)
@@ -1752,7 +1752,7 @@ namespace Warehouse.Services.Nav
                 if (serverUnavailable)
                     break;
 
-                var success = await doc.DownloadDataFromServer();
+                var success = await doc.DownloadDataFromServer(false);
 
                 // The first document that fails stops the loop, so a server outage does not cost
                 // one failed request per document.

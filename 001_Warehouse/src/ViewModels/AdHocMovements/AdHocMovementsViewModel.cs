@@ -716,7 +716,7 @@ namespace Warehouse.ViewModels.AdHocMovements
             // This looks at all lines for the location, ignoring the filter. If lines exist but
             // the filter hides them, the user sees "no results" rather than "scan to start".
             EmptyListType = _realm.All<AdHocMovement>().Where(mov => mov.LocationCode == ActiveLocation.Code).Any()
-                            ? EmptyListType.NoResults
+                            ? EmptyListType.SelectedFilters
                             : EmptyListType.ScanToStart;
             
             AlertHelper.HideLoading();

@@ -125,7 +125,7 @@ namespace Warehouse.ViewModels.Inventory
             // Checks the unfiltered lines for the location so the empty view can tell "filters
             // hide everything" apart from "no lines at all".
             bool hasInventoryLinesForLocation = _realm.All<InventoryLine>().Where(il => il.LocationCode == ActiveLocation.Code).Any();
-            EmptyListType = hasInventoryLinesForLocation ? EmptyListType.NoResultsFoundForFilters : EmptyListType.NoInventoryLinesForLocation;
+            EmptyListType = hasInventoryLinesForLocation ? EmptyListType.SelectedFilters : EmptyListType.ScanToStart;
             DoSelectLine(previousSelection);
         }
 

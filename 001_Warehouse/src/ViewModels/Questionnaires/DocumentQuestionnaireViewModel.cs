@@ -130,14 +130,14 @@ namespace Warehouse.ViewModels.Questionnaires
 		    // Nothing is returned to the caller when the user declines, so the page stays open.
 		    var confirmResult = await ConfirmSend();
 
-		    if (!confirmResult.Send)
+		    if (!confirmResult.sendDocument)
 			    return;
 		    
 		    var result = new QuestionnaireResult
 		    {
 			    QuestionnarieCompleted = true,
-			    SendToServer = confirmResult.Send,
-			    PostDocument = confirmResult.ConfirmMovement
+			    SendToServer = confirmResult.sendDocument,
+			    PostDocument = confirmResult.finishAfterSend
 		    };
 
 		    // The result goes back to the previous page model, which decides on sending and

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using Warehouse.Models;
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Resources;
 using Xamarin.Forms;

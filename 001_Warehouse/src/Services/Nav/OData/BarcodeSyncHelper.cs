@@ -27,7 +27,7 @@ namespace Warehouse.Services.Nav.OData
                     return;
                 }
                 _crossReferencesSync = value;
-                Notify(() => CrossReferencesSync);
+                InvokePropertyChanged(nameof(CrossReferencesSync));
             }
         }
         public NavSyncHelper<ItemBarcode, Models.WHSItemBarcode> IdentifiersSync
@@ -40,7 +40,7 @@ namespace Warehouse.Services.Nav.OData
                     return;
                 }
                 _identifiersSync = value;
-                Notify(() => IdentifiersSync);
+                InvokePropertyChanged(nameof(IdentifiersSync));
             }
         }
 

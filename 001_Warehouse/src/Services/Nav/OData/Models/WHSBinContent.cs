@@ -1,7 +1,7 @@
+using Warehouse.Services.Nav.Base;
+
 namespace Warehouse.Services.Nav.OData.Models
 {
-    using Warehouse.Services.Nav.Base;
-
     /// <summary>
     /// The contents of a bin for one item, variant, unit, lot and serial combination.
     /// </summary>

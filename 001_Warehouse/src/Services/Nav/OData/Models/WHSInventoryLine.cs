@@ -1,7 +1,7 @@
+using Warehouse.Services.Nav.Base;
+
 namespace Warehouse.Services.Nav.OData.Models
 {
-    using Warehouse.Services.Nav.Base;
-
     /// <summary>
     /// A counted inventory line, keyed by its journal batch line or by its server entry number.
     /// </summary>

@@ -1,7 +1,7 @@
+using Warehouse.Services.Nav.Base;
+
 namespace Warehouse.Services.Nav.OData.Models
 {
-    using Warehouse.Services.Nav.Base;
-
     /// <summary>
     /// The item master. The per-document Serial/Lot flags tell which document types require
     /// tracking entry.

@@ -1,7 +1,7 @@
+using Warehouse.Services.Nav.Base;
+
 namespace Warehouse.Services.Nav.OData.Models
 {
-    using Warehouse.Services.Nav.Base;
-
     /// <summary>
     /// A barcode that maps to an item, variant and unit. The barcode code is the unique key.
     /// </summary>

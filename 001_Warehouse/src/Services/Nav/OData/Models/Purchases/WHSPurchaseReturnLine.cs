@@ -12,11 +12,11 @@ namespace Warehouse.Services.Nav.OData.Models.Purchases
         public WHSPurchaseReturnLine() { }
 
         public string No { get; set; }
-        public int IntDocType => (int)WarehouseDocType.PurchaseReturnOrder;
+        public int IntDocType => (int)WarehouseDocType.PurchaseReturn;
         public int LineNo { get; set; }
         public string LocationCode { get; set; }
         public string QuestionnaireCode { get; set; }
-        public int IntQuestionnaireStatus => (int)QuestionnaireHelper.QuestionnaireOutboundStatus.RegOnReceipt;
+        public int IntQuestionnaireStatus => 0;
         public string BinCode { get; set; }
         public string ItemNo { get; set; }
         public string VariantCode { get; set; }
