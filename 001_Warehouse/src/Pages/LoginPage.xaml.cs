@@ -1,4 +1,5 @@
 using Warehouse.Helpers;
+using Warehouse.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -17,6 +18,23 @@ namespace Warehouse.Pages
             InitializeComponent();
             // Runs after InitializeComponent, once the layout exists.
             this.SetupIPhoneXBorders(false);
+
+#if !DEBUG
+            MainStack.Children.Remove(ReloadButton);
+            MainStack.Children.Remove(ClearCredentialsButton);
+#endif
+        }
+
+        protected override void OnAppearing()
+        {
+#if DEBUG
+            var check = (BindingContext as LoginViewModel)?.ClearCredentialsVisible ?? true;
+
+            ClearCredentialsButton.IsEnabled = check && (BindingContext as LoginViewModel).ControlsEnabled;
+            RestoreCredentialsButton.IsEnabled = !check && (BindingContext as LoginViewModel).ControlsEnabled;
+#endif
+            ReloadButton.IsEnabled = (BindingContext as LoginViewModel)?.ReloadVisible == true && (BindingContext as LoginViewModel).ControlsEnabled;
+            AcceptLoginButton.IsEnabled = (BindingContext as LoginViewModel).ControlsEnabled;
         }
     }
 }

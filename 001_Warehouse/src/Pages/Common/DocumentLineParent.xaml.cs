@@ -1,7 +1,9 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace Warehouse.Pages.Common
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DocumentLineParent : ContentView
     {
         public DocumentLineParent()
