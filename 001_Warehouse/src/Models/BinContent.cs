@@ -6,7 +6,6 @@ using Realms;
 using Warehouse.Helpers;
 
 using Warehouse.Services.Sync;
-using Warehouse.Services.Enums;
 
 namespace Warehouse.Models
 {

@@ -1,6 +1,4 @@
 using Warehouse.Models.DocumentHeaders;
-using Warehouse.Models.UserModels;
-using Warehouse.PageModels;
 
 namespace Warehouse.Models
 {

@@ -4,13 +4,10 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Realms;
-using Warehouse.Api;
-using Warehouse.Exceptions;
 using Warehouse.Helpers;
 using Warehouse.Models.DocumentLines;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Services;
-using Warehouse.Services.Interfaces;
 using Warehouse.Services.Sync;
 
 namespace Warehouse.Models.DocumentHeaders {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Realms;
-using Warehouse.Annotations;
 using Warehouse.Helpers;
 using Warehouse.Models.DocumentLines;
-using Warehouse.Models.DocumentLines.BaseLines;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Services.Sync;
 

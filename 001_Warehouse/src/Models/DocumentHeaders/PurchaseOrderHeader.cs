@@ -6,7 +6,6 @@ using Warehouse.Helpers;
 using Warehouse.Models.DocumentLines;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Services.Sync;
-using Warehouse.Models.ViewModels;
 
 namespace Warehouse.Models.DocumentHeaders
 {

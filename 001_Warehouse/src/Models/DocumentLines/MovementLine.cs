@@ -2,7 +2,6 @@ using Realms;
 using System;
 using System.ComponentModel;
 using Warehouse.Helpers;
-using Warehouse.Interfaces;
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Services.Sync;

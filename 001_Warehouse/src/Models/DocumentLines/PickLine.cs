@@ -1,7 +1,6 @@
 using Realms;
 using System;
 using Warehouse.Models.Questionnaires;
-using Warehouse.Resx;
 using Xamarin.Forms;
 
 namespace Warehouse.Models.DocumentLines

@@ -4,26 +4,9 @@ using Newtonsoft.Json;
 using Realms;
 
 using Warehouse.Helpers;
-using Warehouse.Models.Allocations;
-using Warehouse.Models.Carriers;
-using Warehouse.Models.CountingBins;
-using Warehouse.Models.CountingGroups;
-using Warehouse.Models.Density;
 using Warehouse.Models.DocumentHeaders;
-using Warehouse.Models.DocumentStates;
-using Warehouse.Models.DocumentTasks;
-using Warehouse.Models.ImageCaptures;
-using Warehouse.Models.Items;
 using Warehouse.Models.LicensePlates;
-using Warehouse.Models.Locations;
-using Warehouse.Models.Locations.Bins;
-using Warehouse.Models.Locations.Zones;
-using Warehouse.Models.LotNumbers;
 using Warehouse.Models.Questionnaires;
-using Warehouse.Models.SerialNumbers;
-using Warehouse.Models.UnitOfMeasures;
-using Warehouse.Models.Users;
-using Warehouse.Models.Variants;
 using Warehouse.Services.Sync;
 
 namespace Warehouse.Models.DocumentLines

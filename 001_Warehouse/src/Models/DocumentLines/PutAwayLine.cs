@@ -2,7 +2,6 @@ using System;
 using Warehouse.Helpers;
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Models.Questionnaires;
-using Warehouse.Models.Response;
 using Warehouse.Services.Sync;
 
 namespace Warehouse.Models.DocumentLines {

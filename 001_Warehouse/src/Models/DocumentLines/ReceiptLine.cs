@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using Realms;
 using Realms.Sync;
-using Warehouse.Authentication;
-using Warehouse.Enums;
 using Warehouse.Helpers;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Services.Sync;

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Warehouse.Helpers;
-using Warehouse.Helpers.Code;
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Services.Sync;
 

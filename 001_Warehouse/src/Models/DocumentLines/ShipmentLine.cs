@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System;
 using Warehouse.Helpers;
 using Warehouse.Models.DocumentHeaders;
-using Warehouse.Models.Items;
 using Warehouse.Models.Questionnaires;
 using Warehouse.Resources;
 using Warehouse.Services.Sync;

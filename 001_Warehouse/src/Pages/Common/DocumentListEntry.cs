@@ -1,6 +1,5 @@
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Models.Questionnaires;
-using Warehouse.ViewModels.Documents.Receipt;
 using Xamarin.Forms;
 
 namespace Warehouse.Pages.Common

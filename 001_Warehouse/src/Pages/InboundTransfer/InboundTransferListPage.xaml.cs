@@ -1,5 +1,4 @@
 using Warehouse.Helpers;
-using Warehouse.Model.InboundTransfer;
 using Warehouse.ViewModels.InboundTransfer;
 using Xamarin.Forms;
 

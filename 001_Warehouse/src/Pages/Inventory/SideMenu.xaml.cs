@@ -4,7 +4,6 @@ using Warehouse.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Warehouse.ViewModels.Inventory;
-using Warehouse.Services.Navigation;
 using Warehouse.Models;
 using Plugin.Connectivity;
 using Warehouse.Controls;

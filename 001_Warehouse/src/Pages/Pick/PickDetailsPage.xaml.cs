@@ -1,6 +1,5 @@
 using SlideOverKit;
 using System.ComponentModel;
-using Warehouse.Events;
 using Warehouse.Helpers;
 using Warehouse.Pages.Common;
 using Warehouse.Pages.Pick;

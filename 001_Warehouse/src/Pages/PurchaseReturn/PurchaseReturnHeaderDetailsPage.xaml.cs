@@ -4,8 +4,6 @@ using Warehouse.ViewModels.PurchaseReturn;
 using Warehouse.Models;
 using Warehouse.Models.DocumentHeaders;
 using Warehouse.Models.DocumentLines;
-using Warehouse.Services.Documents;
-using Warehouse.ViewModels.Shipments;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using Warehouse.Helpers;
 using Warehouse.Pages.Common;
 using Warehouse.ViewModels.Common;
 using Warehouse.ViewModels.PurchaseReturn;
-using Warehouse.ViewModels.Tools;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,9 +1,7 @@
-using Warehouse.ViewModels.CycleCount;
 using Warehouse.ViewModels.SalesOrder;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
-using Warehouse.Common.ErrorCapturer;
 using Warehouse.Helpers;
 
 namespace Warehouse.Pages.SalesOrder

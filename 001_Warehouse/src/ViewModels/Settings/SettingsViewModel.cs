@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Warehouse.Extensions;
 using Warehouse.Helpers;
 using Warehouse.Models;
 using Warehouse.Resources;

@@ -5,10 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Warehouse.Extensions;
 using Warehouse.Models;
 using Warehouse.Resources;
-using Warehouse.Services.Constants;
 
 namespace Warehouse.ViewModels.Settings.ConnectionWizard
 {
