@@ -10,6 +10,8 @@ namespace Android.Content
 
         public virtual Context ApplicationContext => Android.App.Application.Context;
 
+        public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
+
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {
             lock (Receivers)
