@@ -105,6 +105,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public static Uri OpenedUri { get; internal set; }
 
+        /// <summary>How many times the phone has vibrated.</summary>
+        public static int Vibrations { get; private set; }
+
         /// <summary>Waits until the UI thread has nothing queued or running; false if that takes longer than the timeout.</summary>
         public static bool WaitForIdle(TimeSpan timeout)
         {
@@ -126,6 +129,12 @@ namespace Xamarin.Forms.Platform.Android
         internal static void ShowToast(string text)
         {
             LastToast = text;
+            Changed?.Invoke();
+        }
+
+        internal static void Vibrated()
+        {
+            Vibrations++;
             Changed?.Invoke();
         }
 
