@@ -1886,7 +1886,8 @@ namespace Warehouse.ViewModels
             });
 
             // Answers scoped to the removed subline are pruned against the sublines that are left.
-            _qHelper.DeleteOrphanAnswers(areAnswerOfScope: mainline, pendingQuestionItems: _lineHelper.GetSublinesQuery(mainline).ToList());
+            if (mainline != null)
+                _qHelper.DeleteOrphanAnswers(areAnswerOfScope: mainline, pendingQuestionItems: _lineHelper.GetSublinesQuery(mainline).ToList());
 
             if (!string.IsNullOrEmpty(licensePlateId))
                 UpdateHasContentsPropertyForLicensePlate(licensePlateId);
