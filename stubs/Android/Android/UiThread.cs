@@ -79,6 +79,7 @@ namespace Android.App
                 {
                     // An unhandled exception on Android's main thread ends the app; here it is reported and the loop goes on.
                     Console.Error.WriteLine("Unhandled exception on the UI thread: " + e);
+                    Xamarin.Forms.Platform.Android.PhoneScreen.Crashed(e);
                 }
                 finally
                 {

@@ -105,6 +105,9 @@ namespace Xamarin.Forms.Platform.Android
 
         public static Uri OpenedUri { get; internal set; }
 
+        /// <summary>The last exception nothing caught on the UI thread (which would end the app on a real phone).</summary>
+        public static Exception LastCrash { get; private set; }
+
         /// <summary>How many times the phone has vibrated.</summary>
         public static int Vibrations { get; private set; }
 
@@ -129,6 +132,12 @@ namespace Xamarin.Forms.Platform.Android
         internal static void ShowToast(string text)
         {
             LastToast = text;
+            Changed?.Invoke();
+        }
+
+        internal static void Crashed(Exception e)
+        {
+            LastCrash = e;
             Changed?.Invoke();
         }
 
