@@ -31,6 +31,7 @@ namespace NavServer
         public int IntDocType, BcType, Subtype, Flow;
 
         public string TypeName => TypeNames[BcType];
+        public string Title => System.Text.RegularExpressions.Regex.Replace(Name, "(?<=[a-z])(?=[A-Z])", " ").Replace("Put Away", "Put-away");
         public bool Activity => BcType == 2;
         public bool Basic => BcType >= 3;
         public string QtyField => Flow > 0 ? "QtyToReceive" : Flow < 0 ? "QtyToShip" : "QtyToHandle";
@@ -430,7 +431,7 @@ namespace NavServer
             var doc = Docs(kind).FirstOrDefault(d => Eq(S(d, "No"), no) && (!kind.Activity || I(d, "IntType") == activityType)
                 && (!kind.Basic || string.IsNullOrEmpty(locationCode) || Eq(S(d, "LocationCode"), locationCode)));
             if (doc == null)
-                throw new NavFault($"The {kind.Name} {no} does not exist.");
+                throw new NavFault($"{kind.Title} {no} does not exist.");
             return (kind, doc);
         }
 
@@ -441,7 +442,7 @@ namespace NavServer
                 var (kind, doc) = FindDoc(type, subtype, activityType, no, locationCode);
                 var assigned = S(doc, "AssignedUserId");
                 if (assigned != "" && !Eq(assigned, user))
-                    throw new NavFault($"The {kind.Name} {no} is locked by user {assigned}.");
+                    throw new NavFault($"{kind.Title} {no} is locked by user {assigned}.");
                 if (lockUnlock != 0 && lockUnlock != 1)
                     throw new NavFault($"lockUnlock must be 0 (lock) or 1 (unlock), not {lockUnlock}.");
                 var now = DateTime.UtcNow;
@@ -457,10 +458,10 @@ namespace NavServer
             {
                 var (kind, doc) = FindDoc(type, subtype, activityType, no, null);
                 if (!header && !Lines(doc).Any(l => I(l, "LineNo") == lineNo))
-                    throw new NavFault($"Line {lineNo} of {kind.Name} {no} does not exist.");
+                    throw new NavFault($"Line {lineNo} of {kind.Title} {no} does not exist.");
                 if (copies < 1)
                     throw new NavFault("The number of copies must be at least 1.");
-                var job = $"{DateTime.UtcNow:yyyy-MM-dd HH:mm:ss} {user} printed {copies} x {option ?? "default"} of {kind.Name} {no}" + (header ? "" : $" line {lineNo}");
+                var job = $"{DateTime.UtcNow:yyyy-MM-dd HH:mm:ss} {user} printed {copies} x {option ?? "default"} of {kind.Title} {no}" + (header ? "" : $" line {lineNo}");
                 PrintJobs.Add(job);
                 Console.WriteLine("NavServer: " + job);
                 return 0;
@@ -476,10 +477,10 @@ namespace NavServer
             Change(() =>
             {
                 var (kind, doc) = FindDoc(type, subtype, activityType, no, locationCode);
-                var name = $"{kind.Name} {no}";
+                var name = $"{kind.Title} {no}";
                 var assigned = S(doc, "AssignedUserId");
                 if (assigned != "" && !Eq(assigned, user))
-                    throw new NavFault($"The {name} is locked by user {assigned}.");
+                    throw new NavFault($"{name} is locked by user {assigned}.");
                 CheckAnswers(kind, doc);
                 var location = S(doc, "LocationCode");
                 var read = Buffer("WHSReadBuffer");
@@ -490,7 +491,7 @@ namespace NavServer
                 var balance = new Dictionary<string, decimal>(StringComparer.OrdinalIgnoreCase);
                 var toPost = entries.Where(e => !B(e, "HasSublines") && D(e, "Quantity") != 0).ToList();
                 if (toPost.Count == 0 && plates.Count == 0)
-                    throw new NavFault($"The {name}: there is nothing to post.");
+                    throw new NavFault($"{name}: there is nothing to post.");
                 foreach (var entry in toPost)
                 {
                     var lineNo = I(entry, "LineNo");
@@ -523,7 +524,7 @@ namespace NavServer
                     }
                 }
                 foreach (var pair in balance.Where(p => kind.Activity && p.Value != 0))
-                    throw new NavFault($"{name}: the quantity taken of item {pair.Key} does not match the quantity placed ({pair.Value:0.#####} more {(pair.Value > 0 ? "placed" : "taken")}).");
+                    throw new NavFault($"{name}: the quantity taken of item {pair.Key} does not match the quantity placed ({Math.Abs(pair.Value):0.#####} more {(pair.Value > 0 ? "placed" : "taken")}).");
                 foreach (var entry in entries)
                     read.Remove(entry);
                 var plateBuffer = Buffer("WHSLicensePlateBuffer");
@@ -555,7 +556,7 @@ namespace NavServer
             foreach (var question in Arr(_db, "WHSQuestionnaireLines").Where(q => Eq(S(q, "QuestionnaireCode"), code) && B(q, "Required") && I(q, "IntQuestionScope") == 0))
             {
                 if (!answers.Any(a => I(a, "QuestionnaireLineNo") == I(question, "LineNo") && S(a, "Answer") != ""))
-                    throw new NavFault($"The {kind.Name} {S(doc, "No")}: the required question '{S(question, "Caption")}' of questionnaire {code} has no answer.");
+                    throw new NavFault($"{kind.Title} {S(doc, "No")}: the required question '{S(question, "Caption")}' of questionnaire {code} has no answer.");
             }
         }
 
