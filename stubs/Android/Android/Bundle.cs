@@ -1,16 +1,7 @@
-// Stand-in for Mono.Android's Android.OS.Bundle: a plain key/value bag handed to the activity lifecycle.
-using System.Collections.Generic;
-
+// Stand-in for Mono.Android's Android.OS.Bundle: the saved state an activity is created with (the app only passes it on).
 namespace Android.OS
 {
-    public class Bundle
+    public sealed class Bundle
     {
-        readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-        public bool ContainsKey(string key) => _values.ContainsKey(key);
-
-        public void PutString(string key, string value) => _values[key] = value;
-
-        public string GetString(string key) => _values.TryGetValue(key, out var value) ? value as string : null;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Runtime attributes.
+// Stand-in for Mono.Android's Android.Runtime.GeneratedEnumAttribute.
 using System;
 
 namespace Android.Runtime
@@ -6,11 +6,5 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
     public sealed class GeneratedEnumAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
     }
 }

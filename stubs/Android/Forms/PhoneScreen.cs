@@ -103,8 +103,6 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        public static Uri OpenedUri { get; internal set; }
-
         /// <summary>The last exception nothing caught on the UI thread (which would end the app on a real phone).</summary>
         public static Exception LastCrash { get; private set; }
 

@@ -76,7 +76,10 @@ namespace Xamarin.Forms.Platform.Android
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("The phone has no isolated storage.");
 
-        public void OpenUriAction(Uri uri) => PhoneScreen.OpenedUri = uri;
+        // The stand-in phone has no browser to open.
+        public void OpenUriAction(Uri uri)
+        {
+        }
 
         public void QuitApplication() => (Forms.Context as Activity)?.Finish();
 
