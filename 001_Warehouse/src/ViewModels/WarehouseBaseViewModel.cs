@@ -79,7 +79,7 @@ namespace Warehouse.ViewModels
             }
         }
 
-        public int GetWidthForQuantityLabel(decimal? maxQuantity, bool includeOutstanding)
+        public static int GetWidthForQuantityLabel(decimal? maxQuantity, bool includeOutstanding)
         {
             int slashCharWidth = SlashCharacterWidth;
 
@@ -107,7 +107,7 @@ namespace Warehouse.ViewModels
         /// dropped. The decimals are cut off, not rounded: 0.000001 adds nothing, and 0 gives a
         /// length of 0.
         /// </summary>
-        private int StringLength(decimal number)
+        private static int StringLength(decimal number)
         {
             // fix for numbers with decimals
             int postDecimalWidth = 0;
