@@ -1,0 +1,29 @@
+// Stand-in for Mono.Android's Android.Content.PM.PackageManager (and Context.PackageManager): the phone's system
+// features. It has a camera unless WAREHOUSE_DEVICE_CAMERA is "false".
+using System;
+
+namespace Android.Content.PM
+{
+    public class PackageManager
+    {
+        public const string FeatureCameraAny = "android.hardware.camera.any";
+
+        internal static PackageManager Instance { get; } = new PackageManager();
+
+        public bool HasSystemFeature(string featureName)
+        {
+            var camera = !string.Equals(Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_CAMERA"), "false", StringComparison.OrdinalIgnoreCase);
+            return featureName.StartsWith("android.hardware.camera", StringComparison.Ordinal) && camera;
+        }
+    }
+}
+
+// Context.PackageManager, added beside Context without changing its file; in the global namespace, so that it is in
+// scope wherever a Context is, as a member would be.
+public static class ContextPackageManager
+{
+    extension(Android.Content.Context context)
+    {
+        public Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instance;
+    }
+}
