@@ -45,8 +45,10 @@ namespace NavServer
                 var ns = "urn:microsoft-dynamics-schemas/page/" + page.ToLowerInvariant();
                 return (200, Envelope(Result(ns, operation, Page(store, user, page, ns, operation))));
             }
-            catch (Exception ex) when (ex is NavFault || ex is System.Xml.XmlException || ex is FormatException)
+            catch (Exception ex)
             {
+                if (!(ex is NavFault || ex is System.Xml.XmlException))
+                    Console.Error.WriteLine("NavServer: " + ex);
                 return (500, Fault(ex.Message));
             }
         }

@@ -91,8 +91,8 @@ namespace NavServer
             _sets["WHSLicensePlateContents"] = _ => PlateContents();
             _sets["WHSLicensePlateLines"] = _ => Buffer("WHSLicensePlateBuffer").Select(PlateLine);
             _sets["WHSQuestionnaireAnswer"] = _ => Buffer("WHSQuestionnaireAnswer").Select(Answer);
-            _sets["WHSReclassBuffer"] = _ => Buffer("WHSReclassBuffer").Select(Clone);
-            _sets["WHSReadBuffer"] = _ => Buffer("WHSReadBuffer").Select(Clone);
+            _sets["WHSReclassBuffer"] = _ => Buffer("WHSReclassBuffer").Select(Show);
+            _sets["WHSReadBuffer"] = _ => Buffer("WHSReadBuffer").Select(Show);
             _sets["WHSInventoryLines"] = _ => FreeCounts();
             _sets["WHSAssignedWhsInventory"] = _ => AssignedCounts("WHSAssignedWhsInventory");
             _sets["WHSAssignedItemInventory"] = _ => AssignedCounts("WHSAssignedItemInventory");
@@ -211,7 +211,7 @@ namespace NavServer
         private JsonObject Answer(JsonNode entry)
         {
             // Dates and times are DateTime on the app's side: an empty one goes out as the year 1, which the app reads as no value.
-            var row = Clone(entry);
+            var row = Show(entry);
             var date = S(entry, "DateValue");
             var time = S(entry, "TimeValue");
             time = time.Length >= 8 ? time.Substring(0, 8) : "";
@@ -225,7 +225,7 @@ namespace NavServer
             var assigned = new HashSet<string>(Arr(_db, "WHSAssignedWhsInventory").Concat(Arr(_db, "WHSAssignedItemInventory")).Select(CountKey), StringComparer.OrdinalIgnoreCase);
             return Buffer("WHSInventoryBuffer").Where(e => !assigned.Contains(S(e, "EntryNoGuid"))).Select(e =>
             {
-                var row = Clone(e);
+                var row = Show(e);
                 row["QuantityVerified"] = D(e, "Quantity");
                 row["BatchLineNo"] = 0;
                 row["LineNo"] = 0;
