@@ -10,6 +10,7 @@ namespace Warehouse.Models
         DEMO,
         Online,
         OnPremise,
+        // Stored by older versions or when nothing is stored; AppSettings reads them as OnPremise.
         NOPREF,
         Default = NOPREF
     }
