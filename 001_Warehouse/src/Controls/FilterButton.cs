@@ -3,8 +3,8 @@ using Xamarin.Forms;
 namespace Warehouse.Controls
 {
     /// <summary>
-    /// The filter button of a list: plain while nothing is filtered, bold in the primary colour
-    /// while a filter is selected, and with a clear (x) icon when tapping it clears the filter.
+    /// The filter button of a list: plain while nothing is filtered, bold with a filter icon while
+    /// a filter is selected, and bold with a clear (x) icon when tapping it clears the filter.
     /// </summary>
     public class FilterButton : Button
     {
@@ -24,20 +24,19 @@ namespace Warehouse.Controls
 
             if (status == FilterButtonStatus.NoFilter)
             {
-                // Back to what the style says.
-                button.ClearValue(TextColorProperty);
                 button.ClearValue(FontAttributesProperty);
-            }
-            else
-            {
-                if (Application.Current != null && Application.Current.Resources.TryGetValue("PrimaryColor", out object primaryColor))
-                    button.TextColor = (Color)primaryColor;
-                button.FontAttributes = FontAttributes.Bold;
+                button.ImageSource = null;
+                return;
             }
 
-            button.ImageSource = status == FilterButtonStatus.ClearFilter
-                ? new FontImageSource { FontFamily = "FontAwesomeLight", Glyph = "\uf00d", Size = button.FontSize, Color = button.TextColor }
-                : null;
+            button.FontAttributes = FontAttributes.Bold;
+            button.ImageSource = new FontImageSource
+            {
+                FontFamily = "FontAwesomeLight",
+                Glyph = status == FilterButtonStatus.ClearFilter ? "\uf00d" : "\uf0b0",
+                Size = button.FontSize,
+                Color = button.TextColor
+            };
         }
     }
 }
