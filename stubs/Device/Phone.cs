@@ -1,0 +1,258 @@
+// Stand-in for the phone and its screen: starts the app as Android does (MainActivity and its lifecycle), then taps,
+// types, scans and presses Back on what the screen shows, each time waiting until the app is idle.
+using System;
+using System.Linq;
+using System.Threading;
+using Android.OS;
+using Android.Views;
+using Rg.Plugins.Popup.Services;
+using Warehouse.Droid;
+using Xamarin.Forms.Platform.Android;
+using ZXing.Net.Mobile.Forms;
+
+namespace WarehouseDevice
+{
+    /// <summary>
+    /// The phone with the app on it. Every action returns the screen as text once the app has settled: the UI thread
+    /// is idle, nothing is loading or refreshing, and the drawn text has not changed for <see cref="Quiet"/>.
+    /// Actions that find nothing to act on throw InvalidOperationException.
+    /// </summary>
+    public sealed class Phone
+    {
+        public Phone()
+        {
+            Manufacturer = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_MANUFACTURER");
+            Brand = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_BRAND");
+        }
+
+        /// <summary>Android's Build.Manufacturer for the app (which picks its scanners by it); set before Start.</summary>
+        public string Manufacturer { get; set; }
+
+        /// <summary>Android's Build.Brand for the app; set before Start.</summary>
+        public string Brand { get; set; }
+
+        /// <summary>The longest an action waits for the app to settle.</summary>
+        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(20);
+
+        /// <summary>How long the screen must stay the same to count as settled.</summary>
+        public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(300);
+
+        public MainActivity Activity { get; private set; }
+
+        /// <summary>The app is in the background (Pause), its scanners stopped.</summary>
+        public bool IsPaused { get; private set; }
+
+        /// <summary>The app has ended (Back on its first page, or Stop).</summary>
+        public bool IsClosed { get; private set; }
+
+        /// <summary>Creates MainActivity and runs OnCreate, OnStart and OnResume, as Android starts the app.</summary>
+        public string Start()
+        {
+            Build.Manufacturer = Manufacturer;
+            Build.Brand = Brand;
+            PhoneScreen.RunOnUiThread(() => Activity = new MainActivity());
+            Activity.PerformCreate(null);
+            Activity.PerformStart();
+            Activity.PerformResume();
+            return Show();
+        }
+
+        /// <summary>The screen once the app has settled.</summary>
+        public string Show()
+        {
+            var end = DateTime.UtcNow + Timeout;
+            string last = null;
+            var since = DateTime.UtcNow;
+            while (true)
+            {
+                PhoneScreen.WaitForIdle(end - DateTime.UtcNow);
+                var screen = Draw();
+                var now = DateTime.UtcNow;
+                if (screen.Text != last)
+                {
+                    (last, since) = (screen.Text, now);
+                }
+                if (!screen.Busy && now - since >= Quiet || now > end)
+                {
+                    return (IsClosed ? "(the app is closed)\n" : IsPaused ? "(the app is in the background)\n" : "") + last;
+                }
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>Taps a thing by its text, name or row number ("3"; "3 text" is a thing in row 3); with a dialog open, its button.</summary>
+        public string Tap(string target)
+        {
+            Act(screen =>
+            {
+                var spots = screen.Find(target).ToList();
+                var spot = spots.FirstOrDefault(s => s.Tap != null && s.Disabled == null) ?? spots.FirstOrDefault(s => s.Tap != null);
+                if (spot == null)
+                {
+                    throw new InvalidOperationException(spots.Count == 0 ? $"Nothing on the screen is called \"{target}\"." : $"\"{target}\" cannot be tapped.");
+                }
+                if (spot.Disabled != null)
+                {
+                    throw new InvalidOperationException(spot.Disabled + ".");
+                }
+                spot.Tap();
+            });
+            return Show();
+        }
+
+        /// <summary>Types into a field (found by name, bound property or placeholder) and presses Done; a picker chooses the item with that text or number.</summary>
+        public string Type(string name, string text)
+        {
+            Act(screen =>
+            {
+                var spot = screen.Find(name).FirstOrDefault(s => s.Type != null) ?? throw new InvalidOperationException($"No field on the screen is called \"{name}\".");
+                if (spot.Disabled != null)
+                {
+                    throw new InvalidOperationException(spot.Disabled + ".");
+                }
+                spot.Type(text);
+            });
+            return Show();
+        }
+
+        /// <summary>
+        /// Scans a barcode: the camera sees it when the camera page is on top; else a keyboard-wedge scanner types it
+        /// and Enter (key events through MainActivity.OnKeyUp; also while paused, when the stopped scanners ignore
+        /// them). While a dialog is open its window takes the keys.
+        /// </summary>
+        public string Scan(string code)
+        {
+            var keys = false;
+            Act(screen =>
+            {
+                if (screen.Dialog == null && screen.Page is ZXingScannerPage camera)
+                {
+                    camera.ScanText(code);
+                }
+                keys = screen.Dialog == null && !(screen.Page is ZXingScannerPage);
+            });
+            if (keys)
+            {
+                foreach (var key in KeyEvent.ForText(code))
+                {
+                    Activity.PerformKeyEvent(key);
+                }
+            }
+            return Show();
+        }
+
+        /// <summary>The Back key: cancels an open dialog, else goes to MainActivity.OnBackPressed; Back on the first page ends the app.</summary>
+        public string Back()
+        {
+            var cancelled = false;
+            Act(screen =>
+            {
+                screen.Dialog?.Cancel();
+                cancelled = screen.Dialog != null;
+            });
+            if (!cancelled)
+            {
+                Activity.PerformBackPressed();
+                if (Activity.IsFinishing)
+                {
+                    Close();
+                }
+            }
+            return Show();
+        }
+
+        /// <summary>Answers the open alert, confirm or prompt: yes is its accept button, no its cancel button.</summary>
+        public string Answer(bool yes)
+        {
+            Act(screen =>
+            {
+                var dialog = screen.Dialog ?? throw new InvalidOperationException("No dialog is open.");
+                if (dialog.Kind == PhoneDialogKind.ActionSheet)
+                {
+                    if (yes)
+                    {
+                        throw new InvalidOperationException("Tap one of the choices.");
+                    }
+                    dialog.Cancel();
+                }
+                else
+                {
+                    dialog.Answer(yes ? dialog.Buttons[0] : dialog.Buttons.Last());
+                }
+            });
+            return Show();
+        }
+
+        /// <summary>Pulls the first list on the screen down to refresh it.</summary>
+        public string Refresh()
+        {
+            Act(screen => (screen.Pull ?? throw new InvalidOperationException("Nothing on the screen refreshes."))());
+            return Show();
+        }
+
+        /// <summary>The app goes to the background (OnPause, OnStop): its scanners stop.</summary>
+        public string Pause()
+        {
+            Activity.PerformPause();
+            Activity.PerformStop();
+            IsPaused = true;
+            return Show();
+        }
+
+        /// <summary>The app comes back (OnRestart, OnStart, OnResume): its scanners start again.</summary>
+        public string Resume()
+        {
+            Activity.PerformRestart();
+            Activity.PerformStart();
+            Activity.PerformResume();
+            IsPaused = false;
+            return Show();
+        }
+
+        /// <summary>Ends the app: pauses and stops the activity and closes what it left open (popups, dialogs).</summary>
+        public void Stop()
+        {
+            if (Activity != null && !IsClosed)
+            {
+                Activity.Finish();
+                Close();
+            }
+        }
+
+        void Close()
+        {
+            if (!IsPaused)
+            {
+                Activity.PerformPause();
+                Activity.PerformStop();
+            }
+            IsClosed = true;
+            PhoneScreen.RunOnUiThread(() =>
+            {
+                foreach (var dialog in PhoneScreen.Dialogs)
+                {
+                    dialog.Cancel();
+                }
+                PopupNavigation.Instance.PopAllAsync(false);
+            });
+        }
+
+        Screen Draw()
+        {
+            Screen screen = null;
+            PhoneScreen.RunOnUiThread(() => screen = Screen.Draw());
+            return screen;
+        }
+
+        // Acts on the screen as drawn, in the same turn of the UI thread.
+        void Act(Action<Screen> action)
+        {
+            if (Activity == null || IsClosed)
+            {
+                throw new InvalidOperationException(Activity == null ? "The app has not been started." : "The app is closed.");
+            }
+            PhoneScreen.WaitForIdle(Timeout);
+            PhoneScreen.RunOnUiThread(() => action(Screen.Draw()));
+        }
+    }
+}
