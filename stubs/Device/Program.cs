@@ -5,6 +5,7 @@ using WarehouseDevice;
 
 var phone = new Phone();
 Console.WriteLine(phone.Start());
+End();
 string line;
 while (!phone.IsClosed && (line = Console.ReadLine()) != null)
 {
@@ -45,8 +46,18 @@ while (!phone.IsClosed && (line = Console.ReadLine()) != null)
     {
         Console.WriteLine("! " + e.Message);
     }
+    End();
 }
 phone.Stop();
+
+// A script reading the screens (piped input) finds the end of each one at a form feed.
+void End()
+{
+    if (Console.IsInputRedirected)
+    {
+        Console.WriteLine("\f");
+    }
+}
 
 // type <name> <text>, or type "<name with spaces>" <text>
 string Type(string rest)

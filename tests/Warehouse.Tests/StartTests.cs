@@ -1,0 +1,43 @@
+using Xunit;
+
+namespace Warehouse.Tests
+{
+    /// <summary>The program's start: MainActivity on the phone, its scanners and the Back key.</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void StartShowsTheLoginPage()
+        {
+            using var session = new Session();
+            var screen = session.Start();
+            Assert.Contains("== Sign in ==", screen);
+            Assert.Contains("[Server Connection]", screen);
+        }
+
+        [Fact]
+        public void KeyboardScansReachThePageOnlyWhileTheAppRuns()
+        {
+            using var session = new Session();
+            session.SignIn();
+            Assert.Contains("No document was found for this barcode.", session.Do("scan 12345"));
+            session.Do("tap EAST");
+            session.Do("tap MAIN");
+            session.Do("pause");
+            Assert.DoesNotContain("== RE0001 ==", session.Do("scan RE0001"));
+            session.Do("resume");
+            Assert.Contains("== RE0001 ==", session.Do("scan RE0001"));
+        }
+
+        [Fact]
+        public void BackClosesAnOpenPopupBeforeThePage()
+        {
+            using var session = new Session();
+            session.SignIn();
+            Assert.Contains("popup: BarcodePopup", session.Do("tap BarcodeToolbarItem"));
+            var screen = session.Do("back");
+            Assert.DoesNotContain("popup:", screen);
+            Assert.Contains("== Home ==", screen);
+            Assert.Contains("== Sign in ==", session.Do("back"));
+        }
+    }
+}
