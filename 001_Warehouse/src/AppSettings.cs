@@ -179,6 +179,14 @@ namespace Warehouse
             get { return Preferences.Get("RemoteServerCompatibilityVersion", 0); }
             set { Preferences.Set("RemoteServerCompatibilityVersion", value); }
         }
+        /// <summary>
+        /// The Business Central Online web services, ending in "/". A preference, so that a device can be
+        /// pointed at another host; nothing in the app writes it.
+        /// </summary>
+        public static string CloudServerAddress
+        {
+            get { return Preferences.Get("CloudServerAddress", "https://api.businesscentral.dynamics.com/"); }
+        }
         private static string ServerAddress
         {
             get { return Preferences.Get("ServerAddress", null); }

@@ -50,7 +50,7 @@ namespace Warehouse.Services.Nav.Base
             // When no instance is configured the cloud address uses v1.0, and it uses v2.0 when an
             // instance is set.
             var version = string.IsNullOrEmpty(ConnectionSettings.ServerInstance) ? "v1.0" : "v2.0";
-            var url = "https://api.businesscentral.dynamics.com/" + version;
+            var url = AppSettings.CloudServerAddress + version;
             if (!string.IsNullOrEmpty(ConnectionSettings.O365Domain)) url += "/" + ConnectionSettings.O365Domain;
             if (!string.IsNullOrEmpty(ConnectionSettings.ServerInstance)) url += "/" + ConnectionSettings.ServerInstance;
 

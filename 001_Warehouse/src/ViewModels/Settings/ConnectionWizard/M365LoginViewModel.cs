@@ -153,7 +153,7 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 
 		private async Task<BusinessCentralEnvironmentsResponse> GetAvailableBcOnlineInstances()
 		{
-			var url = $@"https://api.businesscentral.dynamics.com/environments/v1.0/";
+			var url = $@"{AppSettings.CloudServerAddress}environments/v1.0/";
 
 			var http = new HttpClient();
 			// Timeout is stored in milliseconds, e.g. 30000 gives a 30-second request limit.
