@@ -12,7 +12,7 @@ namespace Warehouse.Droid.Helpers
     {
         public HttpMessageHandler Get()
         {
-            return new HttpClientHandler();
+            return new Xamarin.Android.Net.AndroidClientHandler();
         }
     }
 }
