@@ -1726,9 +1726,9 @@ namespace Warehouse.ViewModels
             if (!CanCreateSublines)
                 return null;
 
-            // When no parent is given, the first matching parent is searched. Tracking is ignored
-            // if this screen can't specify it.
-            parentLine ??= _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
+            // When no parent is given, the first matching parent is searched. Tracking must match
+            // exactly if this screen can't specify it.
+            parentLine ??= _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: !CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
             if (parentLine == null || !BarcodeHelper.CanAddQuantityToLine(parentLine, barcode))
                 return null;
 
@@ -2178,9 +2178,9 @@ namespace Warehouse.ViewModels
 
         protected virtual void OnItemBarcodeRead(Barcode barcode)
         {
-            // The first check matches tracking exactly. The second, further down, ignores tracking
+            // The first check ignores tracking. The second, further down, matches tracking exactly
             // to decide which error applies.
-            if (!_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: true, ActionTypeFilter))
+            if (!_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: false, ActionTypeFilter))
             {
                 AlertHelper.ShowError(WarehouseStrings.ProductNotFound);
                 return;
@@ -2198,7 +2198,7 @@ namespace Warehouse.ViewModels
 
             var line = FindOrCreateLineFor(barcode);
 
-            if (line == null && !_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: false, ActionTypeFilter))
+            if (line == null && !_docHelper.ContainsItem(SelectedDocument, barcode, matchTracking: true, ActionTypeFilter))
                 AlertHelper.ShowError(CanSpecifyTracking && _docHelper.IsQuantityForItemCompleted(SelectedDocument, barcode, ActionTypeFilter) ? WarehouseStrings.NoMore : WarehouseStrings.TrackingNumberNotFound);
 
             // The line is looked up again in the rebuilt collection, because the instance on
@@ -2213,7 +2213,7 @@ namespace Warehouse.ViewModels
 
         protected LN FindOrCreateLineFor(Barcode barcode)
         {
-            var parentLine = _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
+            var parentLine = _docHelper.FindFirstParentLineForBarcode(SelectedDocument, barcode, SelectedBin, SelectedLicensePlate, strictTrackingMatch: !CanSpecifyTracking, allowMultipleBinsPerLine: MultipleBinsPerLine, ActionTypeFilter);
             var editLineFromBarcode = CanEditLineFromBarcode(parentLine, barcode);
             // Without subline support or a match, or when the parent can take the tracking
             // directly, the parent itself is used.
