@@ -577,13 +577,13 @@ namespace Warehouse.Controls
 
         /// <summary>
         /// While the popup is open, hardware scans fill its fields. Otherwise they go straight to
-        /// the page's command.
+        /// the page's command; a popup closed by Back is no longer on the popup stack.
         /// </summary>
         private void OnBarcodeScanned(object sender, EventArgs args)
         {
             var barcodeArgs = (BarcodeEventArgs)args;
             var barcode = new Barcode(barcodeArgs.Barcode, barcodeArgs.Type);
-            if (_popupPage == null)
+            if (_popupPage == null || !Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Contains(_popupPage))
             {
                 InvokeCommand(barcode);
             }
