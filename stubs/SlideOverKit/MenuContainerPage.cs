@@ -36,5 +36,14 @@ namespace SlideOverKit
             if (SlideMenu != null)
                 SlideMenu.IsShown = false;
         }
+
+        /// <summary>Back closes an open menu first, as it closes an open drawer; else it goes to the page.</summary>
+        protected override bool OnBackButtonPressed()
+        {
+            if (SlideMenu == null || !SlideMenu.IsShown)
+                return base.OnBackButtonPressed();
+            HideMenu();
+            return true;
+        }
     }
 }
