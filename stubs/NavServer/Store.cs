@@ -168,7 +168,19 @@ namespace NavServer
                         ["Quantity"] = quantity, ["QuantityBase"] = quantity, ["IsContainer"] = B(item, "IsContainer"),
                         ["ExpirationDate"] = g.Select(s => S(s, "ExpirationDate")).FirstOrDefault(d => d != "") ?? "",
                     };
-                });
+                }).Concat(perBin ? Arr(_db, "LicensePlates").Where(p => S(p, "BinCode") != "").Select(PlateInBin) : Enumerable.Empty<JsonObject>());
+        }
+
+        private JsonObject PlateInBin(JsonNode plate)
+        {
+            // A plate in a bin is itself a piece of its bin's contents: its container item, with the plate's number as serial number.
+            var item = Item(S(PlateRow(plate), "ItemNo"));
+            return new JsonObject
+            {
+                ["LocationCode"] = S(plate, "LocationCode"), ["BinCode"] = S(plate, "BinCode"), ["ItemNo"] = S(item, "No"), ["VariantCode"] = "",
+                ["UnitOfMeasureCode"] = S(item, "BaseUnitOfMeasure"), ["QuantityPerUnitOfMeasure"] = 1, ["Description"] = S(item, "Description1"),
+                ["LotNo"] = "", ["SerialNo"] = S(plate, "No"), ["Quantity"] = 1, ["QuantityBase"] = 1, ["IsContainer"] = true, ["ExpirationDate"] = "",
+            };
         }
 
         private IEnumerable<JsonObject> PlateContents()
