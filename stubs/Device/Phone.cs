@@ -3,10 +3,13 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Android.Content;
 using Android.OS;
 using Android.Views;
+using Honeywell.AIDC.CrossPlatform;
 using Rg.Plugins.Popup.Services;
 using Warehouse.Droid;
+using Warehouse.Droid.Controls.BarcodeScanner;
 using Xamarin.Forms.Platform.Android;
 using ZXing.Net.Mobile.Forms;
 
@@ -116,9 +119,11 @@ namespace WarehouseDevice
         }
 
         /// <summary>
-        /// Scans a barcode: the camera sees it when the camera page is on top; else a keyboard-wedge scanner types it
-        /// and Enter (key events through MainActivity.OnKeyUp; also while paused, when the stopped scanners ignore
-        /// them). While a dialog is open its window takes the keys.
+        /// Scans a barcode: the camera sees it when the camera page is on top; else the phone's scan engine reads it:
+        /// on a scanner maker's device (by Manufacturer or Brand, as MainActivity picks its scanners) through that maker's
+        /// scan service or SDK (see VendorScan), elsewhere as a keyboard wedge that types it and Enter (key events through
+        /// MainActivity.OnKeyUp; also while paused, when the stopped scanners ignore them). While a dialog is open its
+        /// window takes the keys.
         /// </summary>
         public string Scan(string code)
         {
@@ -131,7 +136,7 @@ namespace WarehouseDevice
                 }
                 keys = screen.Dialog == null && !(screen.Page is ZXingScannerPage);
             });
-            if (keys)
+            if (keys && !VendorScan(code))
             {
                 foreach (var key in KeyEvent.ForText(code))
                 {
@@ -140,6 +145,29 @@ namespace WarehouseDevice
             }
             return Show();
         }
+
+        /// <summary>
+        /// The scan engine of a scanner maker's device, set up for the app as its scanner class says: Zebra, Newland,
+        /// CipherLab and Speedata ("alps") scan services broadcast the code; on a Honeywell (or Intermec) the reader the
+        /// app has open gets it. False when the code goes to the keyboard wedge instead (another maker, or no open reader).
+        /// </summary>
+        bool VendorScan(string code)
+        {
+            var intent = Maker("Zebra", false) ? new Intent(ZebraScanner.ScanAction).PutExtra("com.symbol.datawedge.data_string", code)
+                : Maker("Newland", true) ? new Intent("nlscan.action.SCANNER_RESULT").PutExtra("SCAN_BARCODE1", code).PutExtra("SCAN_STATE", "ok")
+                : Maker("CipherLab", false) ? new Intent("com.cipherlab.barcode.GeneralString.Intent_PASS_TO_APP").PutExtra("BcReaderData", code)
+                : Maker("alps", true) ? new Intent("com.scanner.broadcast").PutExtra("data", code)
+                : null;
+            if (intent != null)
+            {
+                Android.App.Application.Context.SendBroadcast(intent);
+                return true;
+            }
+            return (Maker("Honeywell", false) || Maker("Intermec", false)) && BarcodeReader.Decode(code, "");
+        }
+
+        bool Maker(string name, bool exact) =>
+            new[] { Build.Manufacturer, Build.Brand }.Any(m => exact ? m.Equals(name, StringComparison.OrdinalIgnoreCase) : m.Contains(name, StringComparison.OrdinalIgnoreCase));
 
         /// <summary>The Back key: cancels an open dialog, else goes to MainActivity.OnBackPressed; Back on the first page ends the app.</summary>
         public string Back()

@@ -71,6 +71,10 @@ namespace WarehouseDevice
             {
                 screen.Add("last toast: " + PhoneScreen.LastToast);
             }
+            if (Android.Media.ToneGenerator.Played.Count > 0 || PhoneScreen.Vibrations > 0)
+            {
+                screen.Add($"alerts so far: {Android.Media.ToneGenerator.Played.Count} tones, {PhoneScreen.Vibrations} vibrations");
+            }
             if (PhoneScreen.LastCrash != null)
             {
                 screen.Add("crash: " + PhoneScreen.LastCrash.GetType().Name + ": " + PhoneScreen.LastCrash.Message);
