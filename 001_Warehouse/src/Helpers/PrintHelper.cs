@@ -36,10 +36,7 @@ namespace Warehouse.Helpers
                 return;
             }
 
-            var popup = new PrintDialog
-            {
-                BindingContext = dialogOptions
-            };
+            var popup = new PrintDialog();
 
             dialogOptions.CancelCommand = new Command(() =>
             {
@@ -51,6 +48,8 @@ namespace Warehouse.Helpers
                 PrintAsync(header, dialogOptions, popup);
             });
 
+            // Bound once the commands are set: the options raise no change notifications.
+            popup.BindingContext = dialogOptions;
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
         }
 
@@ -72,10 +71,7 @@ namespace Warehouse.Helpers
                 return;
             }
 
-            var popup = new PrintDialog
-            {
-                BindingContext = dialogOptions
-            };
+            var popup = new PrintDialog();
 
             dialogOptions.CancelCommand = new Command(() =>
             {
@@ -87,6 +83,8 @@ namespace Warehouse.Helpers
                 PrintAsync(header, line, dialogOptions, popup);
             });
 
+            // Bound once the commands are set: the options raise no change notifications.
+            popup.BindingContext = dialogOptions;
             await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
         }
 

@@ -19,8 +19,8 @@ namespace Warehouse.ViewModels.InboundTransfer
     {
         protected override bool CanSpecifyTracking => false;
         public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingInboundTransfers;
-        public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.MovementHeader;
-        public override LinePrintingOptions LinePrintingOptions => PrintingOptions.MovementLine;
+        public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.InboundTransferHeader;
+        public override LinePrintingOptions LinePrintingOptions => PrintingOptions.InboundTransferLine;
 
         public InboundTransferDetailsViewModel()
         {

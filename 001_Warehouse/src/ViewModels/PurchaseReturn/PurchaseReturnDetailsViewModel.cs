@@ -16,9 +16,9 @@ namespace Warehouse.ViewModels.PurchaseReturn
 	{
 		public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingPurchaseReturns;
 
-		public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.MovementHeader;
+		public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.PurchaseReturnHeader;
 
-		public override LinePrintingOptions LinePrintingOptions => PrintingOptions.MovementLine;
+		public override LinePrintingOptions LinePrintingOptions => PrintingOptions.PurchaseReturnLine;
 
 		public PurchaseReturnDetailsViewModel()
 		{

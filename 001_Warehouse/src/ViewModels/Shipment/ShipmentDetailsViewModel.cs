@@ -19,11 +19,8 @@ namespace Warehouse.ViewModels.Shipment
         public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingShipments;
         
 
-        /// <summary>
-        /// Uses the movement printing options for both header and lines.
-        /// </summary>
-        public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.MovementHeader;
-        public override LinePrintingOptions LinePrintingOptions => PrintingOptions.MovementLine;
+        public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.ShipmentHeader;
+        public override LinePrintingOptions LinePrintingOptions => PrintingOptions.ShipmentLine;
 
 
         protected override async Task GoToHeaderDetails()
