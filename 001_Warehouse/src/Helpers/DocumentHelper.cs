@@ -873,6 +873,7 @@ namespace Warehouse.Helpers
             var newLine = new LN()
             {
                 Id = $"{docBarcode}",
+                IntDocType = doc.IntDocType,
                 ActionType = actionType,
                 BinCode = binCode ?? "",
                 Description = plateDescription,
