@@ -336,9 +336,9 @@ namespace WarehouseDevice
                 ? () => tap.SendTapped(view)
                 : null;
 
-        // A tappable view's name: its own, else the path of its tap's command.
+        // A tappable view's name: its own (or its Command's path, e.g. a side menu item's), else the path of its tap's command.
         string TapName(View view) =>
-            NameOf(view, null) ?? NameOf(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), TapGestureRecognizer.CommandProperty);
+            NameOf(view, view.GetType().GetField("CommandProperty")?.GetValue(null) as BindableProperty) ?? NameOf(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), TapGestureRecognizer.CommandProperty);
 
         void DrawList(ListView list)
         {
