@@ -602,7 +602,7 @@ namespace Warehouse.ViewModels
             }
         }
         OrderType _selectedOrder;
-        public virtual OrderType SelectedOrder => _selectedOrder;
+        public virtual OrderType SelectedOrder { get => _selectedOrder; set => _selectedOrder = value; }
         public virtual string ActionTypeFilter => null;
 
         ICommand _refreshCommand;
@@ -1293,13 +1293,13 @@ namespace Warehouse.ViewModels
                            });
 
             if (sort == WarehouseStrings.DefaultOrder)
-                _selectedOrder = OrderType.DefaultOrder;
+                SelectedOrder = OrderType.DefaultOrder;
             if (sort == WarehouseStrings.Bins)
-                _selectedOrder = OrderType.Bin;
+                SelectedOrder = OrderType.Bin;
             if (sort == WarehouseStrings.ProductName)
-                _selectedOrder = OrderType.ProductName;
+                SelectedOrder = OrderType.ProductName;
             if (sort == WarehouseStrings.ProductCode)
-                _selectedOrder = OrderType.ProductCode;
+                SelectedOrder = OrderType.ProductCode;
 
             RefreshList();
         }

@@ -18,7 +18,7 @@ namespace Warehouse.ViewModels.InboundTransfer
     public class InboundTransferDetailsViewModel : DocumentDetailsBaseViewModel<InboundTransferHeader, InboundTransferLine>
     {
         protected override bool CanSpecifyTracking => false;
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingInboundTransfers;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingInboundTransfers; set => AppSettings.SelectedSortingInboundTransfers = (int)value; }
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.InboundTransferHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.InboundTransferLine;
 

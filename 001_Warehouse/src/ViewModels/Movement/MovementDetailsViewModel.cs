@@ -23,7 +23,7 @@ namespace Warehouse.ViewModels.Movement
         public override bool CanAddLicensePlates => false;
         public override bool CanChangeUnitOfMeasure => true;
 
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingMovements;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingMovements; set => AppSettings.SelectedSortingMovements = (int)value; }
         public override string ActionTypeFilter => SelectedAction == QuantityPanelActionType.Place ? OptionLabels.Place : OptionLabels.Take;
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.MovementHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.MovementLine;

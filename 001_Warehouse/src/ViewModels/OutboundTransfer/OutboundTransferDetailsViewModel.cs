@@ -11,7 +11,7 @@ namespace Warehouse.ViewModels.OutboundTransfer
     /// </summary>
     public class OutboundTransferDetailsViewModel : DocumentDetailsBaseViewModel<OutboundTransferHeader, OutboundTransferLine>
     {
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingOutboundTransfers;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingOutboundTransfers; set => AppSettings.SelectedSortingOutboundTransfers = (int)value; }
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.OutboundTransferHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.OutboundTransferLine;
 

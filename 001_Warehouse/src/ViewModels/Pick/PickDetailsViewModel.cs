@@ -28,7 +28,7 @@ namespace Warehouse.ViewModels.Pick
         /// </summary>
         public override bool CanChangeUnitOfMeasure => (SelectedLine != null) && (SelectedLine.UnitOfMeasureCode != SelectedLine.BaseUnitOfMeasureCode);
 
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingPicking;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingPicking; set => AppSettings.SelectedSortingPicking = (int)value; }
         public override string ActionTypeFilter => SelectedAction == QuantityPanelActionType.Place ? OptionLabels.Place : OptionLabels.Take;
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.PickHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.PickLine;

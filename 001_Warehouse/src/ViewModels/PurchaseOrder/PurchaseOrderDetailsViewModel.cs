@@ -13,7 +13,7 @@ namespace Warehouse.ViewModels.PurchaseOrder
     public class PurchaseOrderDetailsViewModel : DocumentDetailsBaseViewModel<PurchaseOrderHeader, PurchaseOrderLine>
     {
         protected override bool UpdateExpirationDateFromBarcode => true;
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingPurchaseOrders;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingPurchaseOrders; set => AppSettings.SelectedSortingPurchaseOrders = (int)value; }
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.PurchaseOrderHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.PurchaseOrderLine;
 

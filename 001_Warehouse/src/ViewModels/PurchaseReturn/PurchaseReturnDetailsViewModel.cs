@@ -14,7 +14,7 @@ namespace Warehouse.ViewModels.PurchaseReturn
 	/// </summary>
 	public class PurchaseReturnDetailsViewModel : DocumentDetailsBaseViewModel<PurchaseReturnHeader, PurchaseReturnLine>
 	{
-		public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingPurchaseReturns;
+		public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingPurchaseReturns; set => AppSettings.SelectedSortingPurchaseReturns = (int)value; }
 
 		public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.PurchaseReturnHeader;
 

@@ -33,7 +33,7 @@ namespace Warehouse.ViewModels.PutAway
 
 		public bool ButtonActionVisibility => ActiveLocation.PutawayRequiresTake;
 
-		public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingPutAway;
+		public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingPutAway; set => AppSettings.SelectedSortingPutAway = (int)value; }
 
 		public override string ActionTypeFilter
 		{

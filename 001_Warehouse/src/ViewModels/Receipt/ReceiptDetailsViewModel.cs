@@ -14,7 +14,7 @@ namespace Warehouse.ViewModels.Receipt
     {
         protected override bool UpdateExpirationDateFromBarcode => true;
 
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingReceipts;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingReceipts; set => AppSettings.SelectedSortingReceipts = (int)value; }
 
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.ReceiptHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.ReceiptLine;

@@ -10,7 +10,7 @@ namespace Warehouse.ViewModels.SalesOrder
     /// </summary>
     public class SalesOrderDetailsViewModel : DocumentDetailsBaseViewModel<SalesOrderHeader, SalesOrderLine>
     {
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingSalesOrders;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingSalesOrders; set => AppSettings.SelectedSortingSalesOrders = (int)value; }
 
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.SalesOrderHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.SalesOrderLine;

@@ -13,7 +13,7 @@ namespace Warehouse.ViewModels.SalesReturn
         /// <summary>
         /// The sort order comes from the sales-return setting and is cast to OrderType.
         /// </summary>
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingSalesReturns;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingSalesReturns; set => AppSettings.SelectedSortingSalesReturns = (int)value; }
 
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.SalesReturnHeader;
         public override LinePrintingOptions LinePrintingOptions => PrintingOptions.SalesReturnLine;

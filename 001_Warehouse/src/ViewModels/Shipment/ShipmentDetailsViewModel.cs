@@ -16,7 +16,7 @@ namespace Warehouse.ViewModels.Shipment
     {
         protected override bool CanChangeBin => false;
         public override bool CanAddLicensePlates => false;
-        public override OrderType SelectedOrder => (OrderType)AppSettings.SelectedSortingShipments;
+        public override OrderType SelectedOrder { get => (OrderType)AppSettings.SelectedSortingShipments; set => AppSettings.SelectedSortingShipments = (int)value; }
         
 
         public override HeaderPrintingOptions HeaderPrintingOptions => PrintingOptions.ShipmentHeader;
