@@ -170,7 +170,10 @@ namespace Warehouse.Services.Sync
                 tmpReaml.RemoveAll<ReceiptLine>();
 
                 tmpReaml.RemoveAll<SalesOrderHeader>();
+                tmpReaml.RemoveAll<SalesOrderLine>();
+
                 tmpReaml.RemoveAll<SalesReturnHeader>();
+                tmpReaml.RemoveAll<SalesReturnLine>();
 
                 tmpReaml.RemoveAll<ShipmentHeader>();
                 tmpReaml.RemoveAll<ShipmentLine>();
