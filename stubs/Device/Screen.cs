@@ -112,8 +112,8 @@ namespace WarehouseDevice
                 target = words[1];
             }
             target = target.Trim();
-            // Whole words before parts of words; buttons and fields before the texts beside them.
-            int Rank(Spot s) =>
+            // A row's number before everything; whole words before parts of words; buttons and fields before the texts beside them.
+            int Rank(Spot s) => (s.Line.TrimStart('*').StartsWith(target + ".") && target.All(char.IsDigit) ? -2 : 0) +
                 (s.Keys.Any(k => string.Equals(k, target, StringComparison.OrdinalIgnoreCase)) ? 0 : s.Keys.Any(k => k.Contains(target, StringComparison.OrdinalIgnoreCase)) ? 2 : 4)
                 + ("[<".Contains(s.Line[0]) ? 0 : 1);
             return Spots.Where(s => (row == 0 || s.Row == row) && Rank(s) < 4).OrderBy(Rank);
