@@ -51,6 +51,10 @@ namespace Warehouse.Tests
             Assert.Contains(WarehouseStrings.AssignedLineDeletionNotAllowed, s.Do("tap 1 Delete"));
             Assert.Contains("Printer Paper A4 |  1 / 30", s.Screen);
 
+            // Back closes the side menu before it leaves the page.
+            s.Do("tap Menu");
+            Assert.DoesNotContain("-- menu --", s.Do("back"));
+            Assert.Contains("== Inventory ==", s.Screen);
             s.Do("back");
             s.Do("tap EAST");
             s.Do("tap MAIN");
