@@ -396,9 +396,9 @@ namespace Warehouse.ViewModels
 
         async Task OnBarcodeRead(Barcode barcode)
         {
-            // A barcode must equal a document Id exactly and belong to the active location. The
-            // search filter and the Assigned filter are ignored here.
-            var header = _realm.All<HDR>().Where(hdr => hdr.LocationCode == AppSettings.ActiveLocationCode && hdr.Id == barcode.Value).FirstOrDefault();
+            // A barcode must equal a document number exactly and belong to the active location.
+            // The search filter and the Assigned filter are ignored here.
+            var header = _realm.All<HDR>().Where(hdr => hdr.LocationCode == AppSettings.ActiveLocationCode && hdr.No == barcode.Value).FirstOrDefault();
             if (header != null)
                 await ShowDetailsFor(header);
             else
