@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Realms;
 using Warehouse.Models.DocumentLines;
+using Warehouse.Services.Nav;
 using Warehouse.Services.Sync;
 using Xunit;
 
@@ -105,6 +106,7 @@ namespace Warehouse.Tests
         public async Task ChangingTheConnectionRemovesTheLinesOfEveryDocumentType()
         {
             Phone.Start();
+            App.ServicesHelper ??= new ServicesHelper();
             Realm.DeleteRealm(App.RealmConfig);
             var realm = Realm.GetInstance(App.RealmConfig);
             realm.Write(() =>
