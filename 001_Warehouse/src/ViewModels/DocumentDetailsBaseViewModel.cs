@@ -2202,8 +2202,10 @@ namespace Warehouse.ViewModels
                 AlertHelper.ShowError(CanSpecifyTracking && _docHelper.IsQuantityForItemCompleted(SelectedDocument, barcode, ActionTypeFilter) ? WarehouseStrings.NoMore : WarehouseStrings.TrackingNumberNotFound);
 
             // The line is looked up again in the rebuilt collection, because the instance on
-            // screen is what the setter and navigation compare by reference.
-            SelectedLine = line != null && line.IsValid ? DocumentLines.FirstOrDefault(ln => ln.Id == line.Id) : null;
+            // screen is what the setter and navigation compare by reference. A new subline that
+            // was folded into its parent (the parent's other, empty subline was dropped on
+            // selecting it) leaves the parent selected.
+            SelectedLine = line == null ? null : line.IsValid ? DocumentLines.FirstOrDefault(ln => ln.Id == line.Id) : SelectedLine;
             if (SelectedLine != null)
             {
                 AddQuantityOnBarcodeRead(barcode);
