@@ -105,6 +105,9 @@ namespace Warehouse.Tests
             _device.StandardInput.WriteLine("quit");
             _device.StandardInput.Close();
             _device.WaitForExit(30000);
+            while (_screens.TryTake(out _, TimeSpan.FromSeconds(1)))
+            {
+            }
         }
 
         /// <summary>Connects through the wizard (the setup code scanned on the on-premises page) and signs in.</summary>
