@@ -1937,6 +1937,10 @@ namespace Warehouse.ViewModels
 
             _realm.Write(() =>
             {
+                // Sublines the server already knows about are reported as deleted too.
+                foreach (var subline in sublines.ToList().Where(ln => ln.ServerEntryNo > 0))
+                    SelectedDocument.DeletedLines.Add(subline.ServerEntryNo);
+
                 _realm.RemoveRange(sublines);
                 
                 parentLine.SelectedQuantity = 0;
@@ -2000,6 +2004,15 @@ namespace Warehouse.ViewModels
                 parentLine.SerialNo = lastSubline.SerialNo;
                 parentLine.LotNo = lastSubline.LotNo;
                 parentLine.HasSublines = false;
+
+                // A server-known subline is reported as deleted, and the parent, which now holds
+                // its values, is sent again.
+                if (lastSubline.ServerEntryNo > 0)
+                {
+                    SelectedDocument.DeletedLines.Add(lastSubline.ServerEntryNo);
+                    SelectedDocument.Modified = true;
+                    parentLine.Modified = true;
+                }
 
                 _realm.Remove(lastSubline);
             });
