@@ -67,6 +67,13 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         public decimal QtyToHandle { get; set; }
         public decimal QtyToHandleBase { get; set; }
         public bool UsingBaseUnitOfMeasure { get; set; }
+        public string SelectedBinCode { get; set; }
+
+        /// <summary>
+        /// Sublines (several bins per line) reference "No:LineNo" as their parent; parents yield null.
+        /// </summary>
+        public string ParentLineId => !IsParent ? $"{No}:{LineNo}" : null;
+        public bool IsParent => EntryNoGuid == $"{No}:{LineNo}" || EntryNoGuid == "";
 
         /// <summary>
         /// Exact decimal equality: reading 5.0 of 5 completes, but overshooting to 6 does not.
