@@ -115,6 +115,13 @@ namespace Warehouse.Tests
             s.Do("scan B-02");
             s.Do("scan 1100");
             s.Do("type Quantity 2");
+            // Sent without registering; then the sent B-02 subline is deleted and all six go to A-02.
+            s.Do("tap Send");
+            Assert.Matches(@"2\. B-02 +\| +2 ", s.Do("tap Send"));
+            s.Do("tap 2 Delete");
+            s.Do("scan A-02");
+            s.Do("scan 1100");
+            s.Do("type Quantity 6");
             Assert.Matches(@"0 / 4 +\| 1100 \| A-01", Register(s, "MV0002"));
         }
 
