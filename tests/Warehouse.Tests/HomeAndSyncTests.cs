@@ -33,6 +33,9 @@ namespace Warehouse.Tests
             // The sort chosen for receipts is kept for the next one opened.
             Assert.Matches(@"1\. Printer Paper[^\n]*1100", s.Do("scan RE0002"));
             s.Do("back");
+            // A sales document's record key is number:location; the scan gives the number.
+            Assert.Contains("== SO1001 ==", s.Do("scan SO1001"));
+            s.Do("back");
 
             Assert.Contains("SO1001", s.Do("tap Sales Orders"));
             s.Do("back");

@@ -531,10 +531,10 @@ namespace Warehouse.ViewModels
 
         private async Task<bool> FindAndShowDocument<T>(Barcode barcode) where T: RealmObject, IDocumentHeader
         {
-            // The barcode value is used directly as the primary key, and a header found under
-            // another location counts as no match, so the search falls through to the next type.
-            var rslt = _realm.Find<T>(barcode.Value); 
-            if (rslt != null && rslt.LocationCode == AppSettings.ActiveLocationCode)
+            // The barcode value is the document number, and a header found under another location
+            // counts as no match, so the search falls through to the next type.
+            var rslt = _realm.All<T>().Where(hdr => hdr.LocationCode == AppSettings.ActiveLocationCode && hdr.No == barcode.Value).FirstOrDefault();
+            if (rslt != null)
             {
                 await ShowDetailsFor(rslt.DocType, rslt.No);
                 return true;
