@@ -12,6 +12,8 @@ namespace Android.Content
 
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
 
+        public virtual Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instance;
+
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
         {
             lock (Receivers)

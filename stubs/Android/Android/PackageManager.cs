@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Content.PM.PackageManager (and Context.PackageManager): the phone's system
+// Stand-in for Mono.Android's Android.Content.PM.PackageManager: the phone's system
 // features. It has a camera unless WAREHOUSE_DEVICE_CAMERA is "false".
 using System;
 
@@ -15,15 +15,5 @@ namespace Android.Content.PM
             var camera = !string.Equals(Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_CAMERA"), "false", StringComparison.OrdinalIgnoreCase);
             return featureName.StartsWith("android.hardware.camera", StringComparison.Ordinal) && camera;
         }
-    }
-}
-
-// Context.PackageManager, added beside Context without changing its file; in the global namespace, so that it is in
-// scope wherever a Context is, as a member would be.
-public static class ContextPackageManager
-{
-    extension(Android.Content.Context context)
-    {
-        public Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instance;
     }
 }

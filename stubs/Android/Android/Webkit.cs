@@ -1,7 +1,5 @@
-// Stand-in for Mono.Android's Android.Webkit.CookieManager: the cookie store of the phone's web views (where a sign-in
-// page keeps its session), which the app can clear.
-using System.Collections.Generic;
-
+// Stand-in for Mono.Android's Android.Webkit.CookieManager: the cookie store of the phone's web views. No web view
+// signs in here (the sign-in stand-in needs none), so there is never a cookie to remove.
 namespace Android.Webkit
 {
     public interface IValueCallback
@@ -11,35 +9,11 @@ namespace Android.Webkit
 
     public class CookieManager
     {
-        readonly Dictionary<string, string> _cookies = new Dictionary<string, string>();
-
         public static CookieManager Instance { get; } = new CookieManager();
-
-        public void SetCookie(string url, string value)
-        {
-            lock (_cookies)
-            {
-                _cookies[url] = value;
-            }
-        }
-
-        public bool HasCookies()
-        {
-            lock (_cookies)
-            {
-                return _cookies.Count > 0;
-            }
-        }
 
         public void RemoveAllCookies(IValueCallback callback)
         {
-            bool removed;
-            lock (_cookies)
-            {
-                removed = _cookies.Count > 0;
-                _cookies.Clear();
-            }
-            callback?.OnReceiveValue(removed);
+            callback?.OnReceiveValue(false);
         }
 
         public void Flush()
