@@ -14,13 +14,9 @@ namespace Acr.UserDialogs
     {
         static IUserDialogs _instance;
 
-        public static IUserDialogs Instance
-        {
-            get => _instance ?? throw new InvalidOperationException("Call UserDialogs.Init(Activity) from the activity first.");
-            set => _instance = value;
-        }
+        public static IUserDialogs Instance => _instance ?? throw new InvalidOperationException("Call UserDialogs.Init(Activity) from the activity first.");
 
-        public static void Init(Activity activity) => Instance = new AndroidUserDialogs(activity);
+        public static void Init(Activity activity) => _instance = new AndroidUserDialogs(activity);
     }
 
     public interface IUserDialogs
@@ -38,18 +34,14 @@ namespace Acr.UserDialogs
         IDisposable Toast(ToastConfig cfg);
     }
 
+    // The app passes no mask (the loading indicator's only setting).
     public enum MaskType
     {
-        Black,
-        Gradient,
-        Clear,
-        None
     }
 
     public enum ToastPosition
     {
-        Bottom = 0,
-        Top = 1
+        Bottom
     }
 
     public class AlertConfig

@@ -18,10 +18,8 @@ namespace FreshMvvm
 
         public IPageModelCoreMethods CoreMethods { get; set; }
 
-        public Page CurrentPage { get; internal set; }
-
         /// <summary>The model that pushed this one; PopPageModel(data) hands it the data.</summary>
-        public FreshBasePageModel PreviousPageModel { get; internal set; }
+        internal FreshBasePageModel PreviousPageModel { get; set; }
 
         /// <summary>Called once with the push data, before the page is bound to the model.</summary>
         public virtual void Init(object initData)

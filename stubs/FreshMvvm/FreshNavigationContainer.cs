@@ -1,12 +1,12 @@
-// Stand-in for FreshMvvm's FreshNavigationContainer and IFreshNavigationService: a named NavigationPage that tells page models when their page is popped.
+// Stand-in for FreshMvvm's FreshNavigationContainer and IFreshNavigationService: a NavigationPage that tells page models when their page is popped.
 using System.Collections.Generic;
 using Xamarin.Forms;
 
 namespace FreshMvvm
 {
+    /// <summary>A container that CoreMethods.PushNewNavigationServiceModal shows; the app uses none of its members.</summary>
     public interface IFreshNavigationService
     {
-        string NavigationServiceName { get; }
     }
 
     public class FreshNavigationContainer : NavigationPage, IFreshNavigationService
@@ -16,15 +16,13 @@ namespace FreshMvvm
         {
         }
 
+        /// <summary>Nothing looks a container up by its name, so the name is not kept.</summary>
         public FreshNavigationContainer(Page page, string navigationPageName)
             : base(page)
         {
-            NavigationServiceName = navigationPageName;
             Popped += (sender, e) => NotifyPopped(new[] { e.Page });
             PoppedToRoot += (sender, e) => NotifyPopped(((PoppedToRootEventArgs)e).PoppedPages);
         }
-
-        public string NavigationServiceName { get; }
 
         /// <summary>Tells the models of every page in this container that their page is gone.</summary>
         internal void NotifyAllPopped()

@@ -8,17 +8,12 @@ namespace FreshMvvm
     {
         public static Page ResolvePageModel<T>() where T : FreshBasePageModel
         {
-            return ResolvePageModel<T>(null);
-        }
-
-        public static Page ResolvePageModel<T>(object initData) where T : FreshBasePageModel
-        {
-            return ResolvePageModel(typeof(T), initData);
+            return ResolvePageModel(typeof(T), null);
         }
 
         /// <summary>
         /// The page of X.ViewModels.Y.ZViewModel (or ...PageModels...ZPageModel) is X.Pages.Y.ZPage in
-        /// the same assembly. The model gets its page and core methods, then Init(data), then becomes
+        /// the same assembly. The model gets its core methods (which work through the page), then Init(data), then becomes
         /// the page's binding context.
         /// </summary>
         internal static Page ResolvePageModel(Type pageModelType, object initData)
@@ -30,7 +25,6 @@ namespace FreshMvvm
             var page = (Page)Activator.CreateInstance(pageType);
             var pageModel = (FreshBasePageModel)Activator.CreateInstance(pageModelType);
 
-            pageModel.CurrentPage = page;
             pageModel.CoreMethods = new PageModelCoreMethods(page, pageModel);
             PageExtensions.SetModel(page, pageModel);
             pageModel.Init(initData);

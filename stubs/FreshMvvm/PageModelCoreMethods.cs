@@ -46,7 +46,7 @@ namespace FreshMvvm
 
         public async Task PushPageModel<T>(object data, bool modal = false, bool animate = true) where T : FreshBasePageModel
         {
-            Page page = FreshPageModelResolver.ResolvePageModel<T>(data);
+            Page page = FreshPageModelResolver.ResolvePageModel(typeof(T), data);
             page.GetModel().PreviousPageModel = _pageModel;
             if (modal)
                 await _page.Navigation.PushModalAsync(page, animate);

@@ -30,30 +30,27 @@ namespace Honeywell.AIDC.CrossPlatform
             }
         }
 
-        public Task<Result> OpenAsync() => Task.Run(() =>
+        /// <summary>Opens the reader; it stays closed off a Honeywell device. The app reads no result code.</summary>
+        public Task OpenAsync() => Task.Run(() =>
         {
             if (!IsHoneywellDevice())
             {
-                return new Result(Result.Codes.NO_ACTIVE_CONNECTION);
+                return;
             }
             lock (OpenReaders)
             {
-                if (OpenReaders.Contains(this))
+                if (!OpenReaders.Contains(this))
                 {
-                    return new Result(Result.Codes.READER_ALREADY_OPENED);
+                    OpenReaders.Add(this);
                 }
-                OpenReaders.Add(this);
             }
-            return new Result(Result.Codes.SUCCESS);
         });
 
-        public Task<Result> CloseAsync() => Task.Run(() =>
+        public Task CloseAsync() => Task.Run(() =>
         {
             lock (OpenReaders)
             {
-                return OpenReaders.Remove(this)
-                    ? new Result(Result.Codes.SUCCESS)
-                    : new Result(Result.Codes.NO_ACTIVE_CONNECTION);
+                OpenReaders.Remove(this);
             }
         });
 
@@ -80,23 +77,6 @@ namespace Honeywell.AIDC.CrossPlatform
         static bool IsHoneywellDevice() =>
             new[] { Build.Manufacturer, Build.Brand }.Any(name => name.Contains("Honeywell", StringComparison.OrdinalIgnoreCase)
                 || name.Contains("Intermec", StringComparison.OrdinalIgnoreCase));
-
-        public class Result
-        {
-            public Result(Codes code)
-            {
-                Code = code;
-            }
-
-            public enum Codes
-            {
-                SUCCESS,
-                READER_ALREADY_OPENED,
-                NO_ACTIVE_CONNECTION
-            }
-
-            public Codes Code { get; }
-        }
     }
 
     public class BarcodeDataArgs : EventArgs

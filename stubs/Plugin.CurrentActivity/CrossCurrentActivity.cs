@@ -1,4 +1,4 @@
-// Stand-in for the Plugin.CurrentActivity package: remembers the activity the app runs in.
+// Stand-in for the Plugin.CurrentActivity package: Init, which MainActivity calls; nothing in the app asks for the activity later.
 using Android.App;
 using Android.OS;
 
@@ -6,20 +6,18 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
-
         void Init(Activity activity, Bundle bundle);
     }
 
     public static class CrossCurrentActivity
     {
-        public static ICurrentActivity Current { get; set; } = new CurrentActivityImplementation();
+        public static ICurrentActivity Current { get; } = new CurrentActivityImplementation();
 
         sealed class CurrentActivityImplementation : ICurrentActivity
         {
-            public Activity Activity { get; set; }
-
-            public void Init(Activity activity, Bundle bundle) => Activity = activity;
+            public void Init(Activity activity, Bundle bundle)
+            {
+            }
         }
     }
 }

@@ -29,17 +29,12 @@ namespace Realms
         public ulong SchemaVersion { get; set; }
 
         /// <summary>Names the store; configurations with the same path share one.</summary>
-        public string DatabasePath { get; set; } = "default.realm";
+        public string DatabasePath { get; } = "default.realm";
     }
 
     public class RealmConfiguration : RealmConfigurationBase
     {
         public delegate void MigrationCallbackDelegate(Migration migration, ulong oldSchemaVersion);
-
-        public RealmConfiguration(string optionalPath = null)
-        {
-            DatabasePath = optionalPath ?? DatabasePath;
-        }
 
         /// <summary>Called when a store is opened with a SchemaVersion above the one it was last opened with.</summary>
         public MigrationCallbackDelegate MigrationCallback { get; set; }
@@ -158,16 +153,6 @@ namespace Realms
             {
                 action();
                 transaction.Commit();
-            }
-        }
-
-        public T Write<T>(Func<T> function)
-        {
-            using (var transaction = BeginWrite())
-            {
-                var result = function();
-                transaction.Commit();
-                return result;
             }
         }
 

@@ -103,9 +103,6 @@ namespace Realms
 
     public class RealmObject : RealmObjectBase
     {
-        public RealmObject()
-        {
-        }
     }
 
     /// <summary>A stored value as the woven accessors pass it.</summary>

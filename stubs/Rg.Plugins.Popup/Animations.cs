@@ -12,39 +12,27 @@ namespace Rg.Plugins.Popup.Enums
 {
     public enum MoveAnimationOptions
     {
-        Center,
-        Left,
-        Right,
-        Top,
         Bottom
-    }
-}
-
-namespace Rg.Plugins.Popup.Animations.Base
-{
-    public abstract class BaseAnimation : Interfaces.Animations.IPopupAnimation
-    {
-        public uint DurationIn { get; set; } = 200;
-
-        public uint DurationOut { get; set; } = 200;
-
-        public Easing EasingIn { get; set; } = Easing.Linear;
-
-        public Easing EasingOut { get; set; } = Easing.Linear;
-    }
-
-    public abstract class FadeBackgroundAnimation : BaseAnimation
-    {
-        public bool HasBackgroundAnimation { get; set; } = true;
     }
 }
 
 namespace Rg.Plugins.Popup.Animations
 {
-    public class MoveAnimation : Base.FadeBackgroundAnimation
+    /// <summary>The phone draws no frames, so the settings are kept and nothing reads them.</summary>
+    public class MoveAnimation : Interfaces.Animations.IPopupAnimation
     {
-        public Enums.MoveAnimationOptions PositionIn { get; set; } = Enums.MoveAnimationOptions.Bottom;
+        public Enums.MoveAnimationOptions PositionIn { get; set; }
 
-        public Enums.MoveAnimationOptions PositionOut { get; set; } = Enums.MoveAnimationOptions.Bottom;
+        public Enums.MoveAnimationOptions PositionOut { get; set; }
+
+        public uint DurationIn { get; set; }
+
+        public uint DurationOut { get; set; }
+
+        public Easing EasingIn { get; set; }
+
+        public Easing EasingOut { get; set; }
+
+        public bool HasBackgroundAnimation { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Rg.Plugins.Popup package's PopupPage: a content page shown above the app's pages.
 using Rg.Plugins.Popup.Interfaces.Animations;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace Rg.Plugins.Popup.Pages
@@ -15,12 +14,6 @@ namespace Rg.Plugins.Popup.Pages
 
         public static readonly BindableProperty HasKeyboardOffsetProperty =
             BindableProperty.Create(nameof(HasKeyboardOffset), typeof(bool), typeof(PopupPage), true);
-
-        public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty =
-            BindableProperty.Create(nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
-
-        public static readonly BindableProperty BackgroundInputTransparentProperty =
-            BindableProperty.Create(nameof(BackgroundInputTransparent), typeof(bool), typeof(PopupPage), false);
 
         public IPopupAnimation Animation
         {
@@ -40,29 +33,8 @@ namespace Rg.Plugins.Popup.Pages
             set => SetValue(HasKeyboardOffsetProperty, value);
         }
 
-        public bool CloseWhenBackgroundIsClicked
-        {
-            get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
-            set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
-        }
-
-        /// <summary>When true, a tap outside the popup reaches the page below.</summary>
-        public bool BackgroundInputTransparent
-        {
-            get => (bool)GetValue(BackgroundInputTransparentProperty);
-            set => SetValue(BackgroundInputTransparentProperty, value);
-        }
-
-        /// <summary>A tap outside the popup's content: closes the popup unless OnBackgroundClicked says otherwise.</summary>
-        public void SendBackgroundClick()
-        {
-            if (OnBackgroundClicked())
-            {
-                PopupNavigation.Instance.RemovePageAsync(this);
-            }
-        }
-
-        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+        /// <summary>Whether a tap outside the popup's content closes it; nothing taps outside on the stand-in phone.</summary>
+        protected virtual bool OnBackgroundClicked() => true;
 
         // False lets Back close the popup (Popup.SendBackPressed); a page returns true to keep itself open.
         protected override bool OnBackButtonPressed() => false;

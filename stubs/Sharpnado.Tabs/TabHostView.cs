@@ -46,7 +46,6 @@ namespace Sharpnado.Tabs
 
         public TabHostView()
         {
-            Tabs = new ObservableCollection<TabItem>();
             Tabs.CollectionChanged += OnTabsChanged;
             Content = _row;
         }
@@ -55,7 +54,7 @@ namespace Sharpnado.Tabs
 
         public TabType TabType { get; set; }
 
-        public ObservableCollection<TabItem> Tabs { get; set; }
+        public ObservableCollection<TabItem> Tabs { get; } = new ObservableCollection<TabItem>();
 
         public int SelectedIndex
         {

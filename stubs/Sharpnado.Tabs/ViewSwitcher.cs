@@ -21,12 +21,6 @@ namespace Sharpnado.Tabs
             ShowSelected();
         }
 
-        protected override void OnChildRemoved(Element child, int oldLogicalIndex)
-        {
-            base.OnChildRemoved(child, oldLogicalIndex);
-            ShowSelected();
-        }
-
         private void ShowSelected()
         {
             for (int i = 0; i < Children.Count; i++)

@@ -8,7 +8,6 @@ namespace Xamarin.Essentials
 {
     public enum AppTheme
     {
-        Unspecified = 0,
         Light = 1,
         Dark = 2
     }
@@ -84,8 +83,6 @@ namespace Xamarin.Essentials
 
         public override int GetHashCode() => _name?.GetHashCode() ?? 0;
 
-        public override string ToString() => _name ?? "";
-
         public static bool operator ==(DeviceIdiom left, DeviceIdiom right) => left.Equals(right);
 
         public static bool operator !=(DeviceIdiom left, DeviceIdiom right) => !left.Equals(right);
@@ -109,8 +106,6 @@ namespace Xamarin.Essentials
         public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
 
         public override int GetHashCode() => _name?.GetHashCode() ?? 0;
-
-        public override string ToString() => _name ?? "";
 
         public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
 

@@ -1,5 +1,4 @@
-// Stand-in for Xamarin.Essentials' Vibration and Flashlight: the phone's vibrator (stubs/Android) and its torch.
-using System;
+// Stand-in for Xamarin.Essentials' Vibration and Flashlight: the phone's vibrator (stubs/Android) and its torch, which nothing shows.
 using System.Threading.Tasks;
 using Android.OS;
 
@@ -7,25 +6,14 @@ namespace Xamarin.Essentials
 {
     public static class Vibration
     {
-        public static void Vibrate() => Vibrate(TimeSpan.FromMilliseconds(500));
-
-        public static void Vibrate(TimeSpan duration) => Vibrator.Default.Vibrate((long)duration.TotalMilliseconds);
+        public static void Vibrate() => Vibrator.Default.Vibrate(500);
     }
 
+    /// <summary>The phone's torch; nothing on the text screen shows it.</summary>
     public static class Flashlight
     {
-        static bool _on;
+        public static Task TurnOnAsync() => Task.CompletedTask;
 
-        public static Task TurnOnAsync()
-        {
-            _on = true;
-            return Task.CompletedTask;
-        }
-
-        public static Task TurnOffAsync()
-        {
-            _on = false;
-            return Task.CompletedTask;
-        }
+        public static Task TurnOffAsync() => Task.CompletedTask;
     }
 }

@@ -14,8 +14,7 @@ namespace Xamarin.Essentials
         Unknown = 0,
         Denied = 1,
         Disabled = 2,
-        Granted = 3,
-        Restricted = 4
+        Granted = 3
     }
 
     public static class Permissions
@@ -30,18 +29,12 @@ namespace Xamarin.Essentials
         public static Task<PermissionStatus> RequestAsync<TPermission>()
             where TPermission : BasePermission, new() => new TPermission().RequestAsync();
 
+        /// <summary>A permission: the Android permissions it needs, granted once the user allowed them.</summary>
         public abstract class BasePermission
         {
-            public abstract Task<PermissionStatus> CheckStatusAsync();
+            public abstract string[] RequiredPermissions { get; }
 
-            public abstract Task<PermissionStatus> RequestAsync();
-        }
-
-        public abstract class BasePlatformPermission : BasePermission
-        {
-            public virtual string[] RequiredPermissions => Array.Empty<string>();
-
-            public override Task<PermissionStatus> CheckStatusAsync()
+            public Task<PermissionStatus> CheckStatusAsync()
             {
                 lock (Granted)
                 {
@@ -49,7 +42,7 @@ namespace Xamarin.Essentials
                 }
             }
 
-            public override async Task<PermissionStatus> RequestAsync()
+            public async Task<PermissionStatus> RequestAsync()
             {
                 if (await CheckStatusAsync() == PermissionStatus.Granted)
                 {
@@ -67,7 +60,7 @@ namespace Xamarin.Essentials
             }
         }
 
-        public class Camera : BasePlatformPermission
+        public class Camera : BasePermission
         {
             public override string[] RequiredPermissions => new[] { "android.permission.CAMERA" };
         }

@@ -12,10 +12,6 @@ namespace Xamarin.Essentials
     {
         const string File = "preferences.json";
 
-        public static bool ContainsKey(string key) => DeviceFile.Read(File, values => values.ContainsKey(key));
-
-        public static void Remove(string key) => DeviceFile.Write(File, values => values.Remove(key));
-
         public static string Get(string key, string defaultValue) => DeviceFile.Read(File, values => values.TryGetValue(key, out var v) ? v.GetString() : defaultValue);
 
         public static bool Get(string key, bool defaultValue) => DeviceFile.Read(File, values => values.TryGetValue(key, out var v) ? v.GetBoolean() : defaultValue);
@@ -55,13 +51,6 @@ namespace Xamarin.Essentials
             }
             DeviceFile.Write(File, values => values[key] = JsonSerializer.SerializeToElement(value));
             return Task.CompletedTask;
-        }
-
-        public static bool Remove(string key)
-        {
-            var removed = false;
-            DeviceFile.Write(File, values => removed = values.Remove(key));
-            return removed;
         }
     }
 

@@ -1,6 +1,5 @@
-// Stand-in for ZXing.Net.Mobile.Forms' ZXingScannerPage: the camera is the device, which hands the page decoded text or frames to decode with ZXing.Net.
+// Stand-in for ZXing.Net.Mobile.Forms' ZXingScannerPage: the camera is the device, which hands the page the text it decoded.
 using Xamarin.Forms;
-using ZXing.Common;
 using ZXing.Mobile;
 
 namespace ZXing.Net.Mobile.Forms
@@ -9,14 +8,9 @@ namespace ZXing.Net.Mobile.Forms
     {
         public delegate void ScanResultDelegate(Result result);
 
-        private readonly BarcodeReaderGeneric _reader;
-
+        /// <summary>The device's camera decodes, so the decoder options are not used here.</summary>
         public ZXingScannerPage(MobileBarcodeScanningOptions options = null, View customOverlay = null)
         {
-            _reader = new BarcodeReaderGeneric
-            {
-                Options = new DecodingOptions { TryHarder = true, AssumeGS1 = options?.AssumeGS1 ?? false }
-            };
             Content = customOverlay;
         }
 
@@ -25,35 +19,16 @@ namespace ZXing.Net.Mobile.Forms
         /// <summary>The camera runs while the page is shown, unless the app stops it.</summary>
         public bool IsScanning { get; set; }
 
-        public bool IsTorchOn { get; private set; }
-
+        /// <summary>The torch is the device's; nothing on the text screen shows it.</summary>
         public void ToggleTorch()
         {
-            IsTorchOn = !IsTorchOn;
         }
 
-        /// <summary>
-        /// The device's camera hands over a frame (any ZXing luminance source, e.g. RGBLuminanceSource
-        /// over a picture's pixels). While scanning, a barcode found in it is reported; returns the result.
-        /// </summary>
-        public Result ScanFrame(LuminanceSource frame)
+        /// <summary>The device's camera decoded a barcode and hands over its text; while scanning, the page reports it.</summary>
+        public void ScanText(string text)
         {
-            if (!IsScanning)
-                return null;
-            Result result = _reader.Decode(frame);
-            if (result != null)
-                OnScanResult?.Invoke(result);
-            return result;
-        }
-
-        /// <summary>The device's camera decoded a barcode itself and hands over its text.</summary>
-        public Result ScanText(string text, BarcodeFormat format = BarcodeFormat.CODE_128)
-        {
-            if (!IsScanning)
-                return null;
-            var result = new Result(text, null, null, format);
-            OnScanResult?.Invoke(result);
-            return result;
+            if (IsScanning)
+                OnScanResult?.Invoke(new Result(text, null, null, BarcodeFormat.CODE_128));
         }
 
         protected override void OnAppearing()

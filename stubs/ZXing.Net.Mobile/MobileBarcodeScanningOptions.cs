@@ -1,9 +1,9 @@
-// Stand-in for ZXing.Net.Mobile's MobileBarcodeScanningOptions: the decoder settings a scanner page uses.
+// Stand-in for ZXing.Net.Mobile's MobileBarcodeScanningOptions: the decoder settings the app hands the scanner page.
 namespace ZXing.Mobile
 {
     public class MobileBarcodeScanningOptions
     {
-        /// <summary>Read GS1-128: the leading FNC1 gives "]C1" and later ones a GS (0x1D) separator.</summary>
+        /// <summary>Read GS1-128; the app sets it from its Enabled128 setting (the device's camera does the decoding).</summary>
         public bool? AssumeGS1 { get; set; }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.App.Activity: the lifecycle, key and result callbacks, run on the UI thread as Android runs them.
+// Stand-in for Mono.Android's Android.App.Activity: the lifecycle, key and permission-result callbacks, run on the UI thread as Android runs them.
 using System;
 using Android.Content;
 using Android.Content.PM;
@@ -16,13 +16,11 @@ namespace Android.App
 
         public void Finish() => IsFinishing = true;
 
-        public void RunOnUiThread(Action action) => UiThread.Instance.Post(_ => action(), null);
-
         /// <summary>The phone's permission dialog: it grants what the app asks for and answers through OnRequestPermissionsResult.</summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
             var results = Array.ConvertAll(permissions, p => Permission.Granted);
-            RunOnUiThread(() => OnRequestPermissionsResult(requestCode, permissions, results));
+            UiThread.Instance.Post(_ => OnRequestPermissionsResult(requestCode, permissions, results), null);
         }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
@@ -97,8 +95,6 @@ namespace Android.App
 
         public void PerformStop() => UiThread.Instance.Run(OnStop);
 
-        public void PerformActivityResult(int requestCode, Result resultCode, Intent data) => UiThread.Instance.Run(() => OnActivityResult(requestCode, resultCode, data));
-
         public bool PerformKeyEvent(KeyEvent e)
         {
             var handled = false;
@@ -119,8 +115,6 @@ namespace Android.App
         public string RoundIcon { get; set; }
 
         public string Theme { get; set; }
-
-        public bool MainLauncher { get; set; }
 
         public ConfigChanges ConfigurationChanges { get; set; }
     }

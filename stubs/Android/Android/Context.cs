@@ -8,8 +8,6 @@ namespace Android.Content
     {
         static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
 
-        public virtual Context ApplicationContext => Android.App.Application.Context;
-
         public virtual Android.Content.Res.Resources Resources => Android.Content.Res.Resources.System;
 
         public virtual Android.Content.PM.PackageManager PackageManager => Android.Content.PM.PackageManager.Instance;
@@ -34,7 +32,7 @@ namespace Android.Content
         /// <summary>Delivers the intent asynchronously, on the UI thread, to every receiver whose filter has its action.</summary>
         public virtual void SendBroadcast(Intent intent)
         {
-            Android.App.Application.SynchronizationContext.Post(_ =>
+            Android.App.UiThread.Instance.Post(_ =>
             {
                 List<BroadcastReceiver> targets;
                 lock (Receivers)
@@ -58,17 +56,8 @@ namespace Android.Content
     {
         readonly List<string> _actions = new List<string>();
 
-        public IntentFilter()
-        {
-        }
-
-        public IntentFilter(string action)
-        {
-            AddAction(action);
-        }
-
         public void AddAction(string action) => _actions.Add(action);
 
-        public bool HasAction(string action) => _actions.Contains(action);
+        internal bool HasAction(string action) => _actions.Contains(action);
     }
 }

@@ -1,28 +1,19 @@
-// Stand-in for Mono.Android's Android.Graphics.Color and Android.Graphics.Drawables: a colour and the drawable that holds it.
+// Stand-in for Mono.Android's Android.Graphics.Color and Android.Graphics.Drawables: the colours and the drawable MainActivity
+// gives its window's background.
 namespace Android.Graphics
 {
     public struct Color
     {
-        public Color(int argb)
+        readonly int _argb;
+
+        Color(int argb)
         {
-            Argb = argb;
+            _argb = argb;
         }
-
-        public int Argb { get; }
-
-        public byte A => (byte)(Argb >> 24);
-
-        public byte R => (byte)(Argb >> 16);
-
-        public byte G => (byte)(Argb >> 8);
-
-        public byte B => (byte)Argb;
 
         public static Color Black => new Color(unchecked((int)0xFF000000));
 
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
-
-        public int ToArgb() => Argb;
     }
 }
 
@@ -32,13 +23,11 @@ namespace Android.Graphics.Drawables
     {
     }
 
+    /// <summary>A drawable of one colour; the text screen draws none, so the colour is not kept.</summary>
     public class ColorDrawable : Drawable
     {
         public ColorDrawable(Color color)
         {
-            Color = color;
         }
-
-        public Color Color { get; set; }
     }
 }

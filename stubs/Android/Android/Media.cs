@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Media.ToneGenerator: the phone's tone player; each tone played is recorded, in
-// order, for the screen (the Device) and the tests to read.
+// order, for the screen (the Device) to show.
 using System;
 using System.Collections.Generic;
 
@@ -7,20 +7,12 @@ namespace Android.Media
 {
     public enum Stream
     {
-        VoiceCall = 0,
-        System = 1,
-        Ring = 2,
-        Music = 3,
-        Alarm = 4,
         Notification = 5
     }
 
     public enum Tone
     {
         SupError = 21,
-        PropBeep = 24,
-        PropAck = 25,
-        PropNack = 26,
         PropBeep2 = 28
     }
 

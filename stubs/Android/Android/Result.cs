@@ -1,10 +1,8 @@
-// Stand-in for Mono.Android's Android.App.Result: the result code of a finished activity.
+// Stand-in for Mono.Android's Android.App.Result: the result code of a finished activity. The stand-in phone starts no
+// activity for a result, so no code is ever delivered or named.
 namespace Android.App
 {
     public enum Result
     {
-        Canceled = 0,
-        Ok = -1,
-        FirstUser = 1
     }
 }

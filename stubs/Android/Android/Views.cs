@@ -8,8 +8,7 @@ namespace Android.Views
     public enum KeyEventActions
     {
         Down = 0,
-        Up = 1,
-        Multiple = 2
+        Up = 1
     }
 
     [Flags]
@@ -17,32 +16,19 @@ namespace Android.Views
     {
         None = 0,
         ShiftOn = 0x1,
-        AltOn = 0x2,
         ShiftLeftOn = 0x40,
-        ShiftRightOn = 0x80,
-        CtrlOn = 0x1000,
-        CapsLockOn = 0x100000
+        CtrlOn = 0x1000
     }
 
-    [Flags]
-    public enum KeyEventFlags
-    {
-        SoftKeyboard = 0x2,
-        Canceled = 0x20
-    }
-
+    // The keys the phone's keyboard wedge presses (see KeyEvent.ForText), Back, and the numpad's Enter that the app knows.
     public enum Keycode
     {
-        Unknown = 0, Home = 3, Back = 4,
+        Back = 4,
         Num0 = 7, Num1, Num2, Num3, Num4, Num5, Num6, Num7, Num8, Num9,
-        Star = 17, Pound = 18, DpadUp = 19, DpadDown, DpadLeft, DpadRight, DpadCenter, VolumeUp, VolumeDown,
         A = 29, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Comma = 55, Period = 56, AltLeft = 57, AltRight = 58, ShiftLeft = 59, ShiftRight = 60, Tab = 61, Space = 62,
-        Enter = 66, Del = 67, Grave = 68, Minus = 69, Equals = 70, LeftBracket = 71, RightBracket = 72, Backslash = 73,
-        Semicolon = 74, Apostrophe = 75, Slash = 76, At = 77, Plus = 81, Menu = 82, Escape = 111, CtrlLeft = 113, CtrlRight = 114,
-        F1 = 131, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        Numpad0 = 144, Numpad1, Numpad2, Numpad3, Numpad4, Numpad5, Numpad6, Numpad7, Numpad8, Numpad9,
-        NumpadDivide = 154, NumpadMultiply, NumpadSubtract, NumpadAdd, NumpadDot, NumpadComma, NumpadEnter, NumpadEquals
+        Comma = 55, Period = 56, ShiftLeft = 59, Tab = 61, Space = 62,
+        Enter = 66, Grave = 68, Minus = 69, Equals = 70, LeftBracket = 71, RightBracket = 72, Backslash = 73,
+        Semicolon = 74, Apostrophe = 75, Slash = 76, CtrlLeft = 113, NumpadEnter = 160
     }
 
     public class KeyEvent
@@ -56,24 +42,13 @@ namespace Android.Views
             (Keycode.Grave, '`', '~'), (Keycode.Minus, '-', '_'), (Keycode.Equals, '=', '+'), (Keycode.LeftBracket, '[', '{'),
             (Keycode.RightBracket, ']', '}'), (Keycode.Backslash, '\\', '|'), (Keycode.Semicolon, ';', ':'),
             (Keycode.Apostrophe, '\'', '"'), (Keycode.Slash, '/', '?'), (Keycode.Space, ' ', ' '), (Keycode.Tab, '\t', '\t'),
-            (Keycode.Enter, '\n', '\n'), (Keycode.NumpadEnter, '\n', '\n'), (Keycode.At, '@', '@'), (Keycode.Plus, '+', '+'),
-            (Keycode.Star, '*', '*'), (Keycode.Pound, '#', '#'), (Keycode.NumpadDivide, '/', '/'),
-            (Keycode.NumpadMultiply, '*', '*'), (Keycode.NumpadSubtract, '-', '-'), (Keycode.NumpadAdd, '+', '+'),
-            (Keycode.NumpadDot, '.', '.'), (Keycode.NumpadComma, ',', ','), (Keycode.NumpadEquals, '=', '=')
+            (Keycode.Enter, '\n', '\n')
         };
 
-        public KeyEvent(KeyEventActions action, Keycode code)
-            : this(Environment.TickCount64, Environment.TickCount64, action, code, 0, MetaKeyStates.None)
+        KeyEvent(KeyEventActions action, Keycode code, MetaKeyStates metaState)
         {
-        }
-
-        public KeyEvent(long downTime, long eventTime, KeyEventActions action, Keycode code, int repeat, MetaKeyStates metaState)
-        {
-            DownTime = downTime;
-            EventTime = eventTime;
             Action = action;
             KeyCode = code;
-            RepeatCount = repeat;
             MetaState = metaState;
         }
 
@@ -83,35 +58,19 @@ namespace Android.Views
 
         public MetaKeyStates MetaState { get; }
 
-        public long DownTime { get; }
-
-        public long EventTime { get; }
-
-        public int RepeatCount { get; }
-
-        public KeyEventFlags Flags { get; set; }
-
-        public bool IsCanceled => (Flags & KeyEventFlags.Canceled) != 0;
-
-        public bool IsShiftPressed => (MetaState & MetaKeyStates.ShiftOn) != 0;
-
-        public int UnicodeChar => GetUnicodeChar(MetaState);
+        /// <summary>No key the phone sends is cancelled.</summary>
+        public bool IsCanceled => false;
 
         public int GetUnicodeChar(MetaKeyStates metaState)
         {
-            if ((metaState & (MetaKeyStates.CtrlOn | MetaKeyStates.AltOn)) != 0)
+            if ((metaState & MetaKeyStates.CtrlOn) != 0)
             {
                 return 0;
             }
             var shift = (metaState & MetaKeyStates.ShiftOn) != 0;
             if (KeyCode >= Keycode.A && KeyCode <= Keycode.Z)
             {
-                var upper = shift ^ ((metaState & MetaKeyStates.CapsLockOn) != 0);
-                return (upper ? 'A' : 'a') + (KeyCode - Keycode.A);
-            }
-            if (KeyCode >= Keycode.Numpad0 && KeyCode <= Keycode.Numpad9)
-            {
-                return '0' + (KeyCode - Keycode.Numpad0);
+                return (shift ? 'A' : 'a') + (KeyCode - Keycode.A);
             }
             foreach (var symbol in Symbols)
             {
@@ -136,22 +95,16 @@ namespace Android.Views
                 var modifier = meta == MetaKeyStates.CtrlOn ? Keycode.CtrlLeft : Keycode.ShiftLeft;
                 if (meta != MetaKeyStates.None)
                 {
-                    events.Add(Stroke(KeyEventActions.Down, modifier, meta));
+                    events.Add(new KeyEvent(KeyEventActions.Down, modifier, meta));
                 }
-                events.Add(Stroke(KeyEventActions.Down, key, meta));
-                events.Add(Stroke(KeyEventActions.Up, key, meta));
+                events.Add(new KeyEvent(KeyEventActions.Down, key, meta));
+                events.Add(new KeyEvent(KeyEventActions.Up, key, meta));
                 if (meta != MetaKeyStates.None)
                 {
-                    events.Add(Stroke(KeyEventActions.Up, modifier, MetaKeyStates.None));
+                    events.Add(new KeyEvent(KeyEventActions.Up, modifier, MetaKeyStates.None));
                 }
             }
             return events;
-        }
-
-        static KeyEvent Stroke(KeyEventActions action, Keycode key, MetaKeyStates meta)
-        {
-            var now = Environment.TickCount64;
-            return new KeyEvent(now, now, action, key, 0, meta);
         }
 
         static (Keycode, MetaKeyStates) Find(char ch)
@@ -186,8 +139,9 @@ namespace Android.Views
 
     public class Window
     {
-        public Drawable BackgroundDrawable { get; private set; }
-
-        public virtual void SetBackgroundDrawable(Drawable drawable) => BackgroundDrawable = drawable;
+        /// <summary>The text screen draws no window background, so the drawable is not kept.</summary>
+        public virtual void SetBackgroundDrawable(Drawable drawable)
+        {
+        }
     }
 }

@@ -2,9 +2,9 @@
 // signs in here (the sign-in stand-in needs none), so there is never a cookie to remove.
 namespace Android.Webkit
 {
+    /// <summary>The app passes no callback.</summary>
     public interface IValueCallback
     {
-        void OnReceiveValue(object value);
     }
 
     public class CookieManager
@@ -13,7 +13,6 @@ namespace Android.Webkit
 
         public void RemoveAllCookies(IValueCallback callback)
         {
-            callback?.OnReceiveValue(false);
         }
 
         public void Flush()

@@ -8,9 +8,7 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static global::Android.Content.Context Context { get; private set; }
-
-        public static bool IsInitialized { get; private set; }
+        internal static global::Android.Content.Context Context { get; private set; }
 
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
@@ -20,7 +18,6 @@ namespace Xamarin.Forms
             Device.SetIdiom(activity.Resources.Configuration.SmallestScreenWidthDp >= 600 ? TargetIdiom.Tablet : TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResourcesProvider>();
             PhoneScreen.SubscribeToDialogs();
-            IsInitialized = true;
         }
     }
 

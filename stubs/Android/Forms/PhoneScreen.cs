@@ -1,5 +1,5 @@
 // Stand-in for what Xamarin.Forms.Platform.Android shows on the phone's screen: the open dialogs (alerts, action
-// sheets, prompts), the last toast and the loading indicator, for the Device and the tests to read and answer.
+// sheets, prompts), the last toast and the loading indicator, for the Device to show and answer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,10 +38,8 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Alert: accept (if any) then cancel. Action sheet: its buttons, destruction, cancel. Prompt: accept, cancel.</summary>
         public IReadOnlyList<string> Buttons { get; }
 
-        public string Placeholder { get; internal set; }
-
         /// <summary>The prompt's text field.</summary>
-        public string Text { get; internal set; }
+        internal string Text { get; set; }
 
         /// <summary>Taps the button with this text (for a prompt's accept button, the field holds <paramref name="text"/> if given).</summary>
         public void Answer(string button, string text = null)
@@ -70,9 +68,6 @@ namespace Xamarin.Forms.Platform.Android
         static readonly List<PhoneDialog> OpenDialogs = new List<PhoneDialog>();
         static readonly List<(ProgressDialog Dialog, string Text)> Progress = new List<(ProgressDialog, string)>();
 
-        /// <summary>Raised (on any thread) when a dialog opens or closes, a toast shows or the loading indicator changes.</summary>
-        public static event Action Changed;
-
         /// <summary>The open dialogs, oldest first; the last one is on top.</summary>
         public static IReadOnlyList<PhoneDialog> Dialogs
         {
@@ -88,8 +83,6 @@ namespace Xamarin.Forms.Platform.Android
         public static PhoneDialog TopDialog => Dialogs.LastOrDefault();
 
         public static string LastToast { get; private set; }
-
-        public static bool IsLoading => LoadingText != null;
 
         /// <summary>The loading indicator's text, or null when none is shown.</summary>
         public static string LoadingText
@@ -127,23 +120,11 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
         public static void RunOnUiThread(Action action) => UiThread.Instance.Run(action);
 
-        internal static void ShowToast(string text)
-        {
-            LastToast = text;
-            Changed?.Invoke();
-        }
+        internal static void ShowToast(string text) => LastToast = text;
 
-        internal static void Crashed(Exception e)
-        {
-            LastCrash = e;
-            Changed?.Invoke();
-        }
+        internal static void Crashed(Exception e) => LastCrash = e;
 
-        internal static void Vibrated()
-        {
-            Vibrations++;
-            Changed?.Invoke();
-        }
+        internal static void Vibrated() => Vibrations++;
 
         internal static void ShowProgress(ProgressDialog dialog, string text)
         {
@@ -151,7 +132,6 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Progress.Add((dialog, text));
             }
-            Changed?.Invoke();
         }
 
         internal static void HideProgress(ProgressDialog dialog)
@@ -160,7 +140,6 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Progress.RemoveAll(p => p.Dialog == dialog);
             }
-            Changed?.Invoke();
         }
 
         // As the Android platform does: Page.DisplayAlert/DisplayActionSheet/DisplayPromptAsync arrive as messages.
@@ -179,7 +158,6 @@ namespace Xamarin.Forms.Platform.Android
                 Add(new PhoneDialog(PhoneDialogKind.Prompt, a.Title, a.Message, new[] { a.Accept, a.Cancel },
                     (button, text) => a.SetResult(button != null && button == a.Accept ? text ?? "" : null))
                 {
-                    Placeholder = a.Placeholder,
                     Text = a.InitialValue
                 }));
         }
@@ -190,21 +168,14 @@ namespace Xamarin.Forms.Platform.Android
             {
                 OpenDialogs.Add(dialog);
             }
-            Changed?.Invoke();
         }
 
         internal static bool Remove(PhoneDialog dialog)
         {
-            bool removed;
             lock (OpenDialogs)
             {
-                removed = OpenDialogs.Remove(dialog);
+                return OpenDialogs.Remove(dialog);
             }
-            if (removed)
-            {
-                Changed?.Invoke();
-            }
-            return removed;
         }
     }
 }

@@ -9,23 +9,18 @@ namespace Java.Util
     {
         static Locale _default;
 
-        public Locale(string language, string country)
+        Locale(string language, string country)
         {
             Language = language.ToLowerInvariant();
             Country = country.ToUpperInvariant();
         }
 
-        public static Locale Default
-        {
-            get => _default ??= Parse(Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_LOCALE") ?? CultureInfo.CurrentUICulture.Name);
-            set => _default = value;
-        }
+        public static Locale Default =>
+            _default ??= Parse(Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_LOCALE") ?? CultureInfo.CurrentUICulture.Name);
 
         public string Language { get; }
 
         public string Country { get; }
-
-        public override string ToString() => Country.Length == 0 ? Language : Language + "_" + Country;
 
         static Locale Parse(string name)
         {
