@@ -1,5 +1,4 @@
 // Stand-in for ADAL's TokenCache: who signed in for which authority, resource and client, kept in the device's data folder so it survives a restart.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -14,16 +13,7 @@ namespace Microsoft.IdentityModel.Clients.ActiveDirectory
         private List<string[]> _items;
 
         /// <summary>One line per sign-in: authority, resource, client id and user, tab-separated.</summary>
-        private static string FilePath
-        {
-            get
-            {
-                string folder = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_DATA");
-                if (string.IsNullOrEmpty(folder))
-                    folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".warehouse-device");
-                return Path.Combine(folder, "adal-token-cache.txt");
-            }
-        }
+        private static string FilePath => Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "adal-token-cache.txt");
 
         public virtual void Clear()
         {

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Essentials' Preferences and SecureStorage: key/value settings kept in JSON files in the device
-// data folder (WAREHOUSE_DEVICE_DATA, else ~/.warehouse-device), so they survive a restart as on a phone.
+// Stand-in for Xamarin.Essentials' Preferences, SecureStorage and FileSystem: key/value settings kept in JSON files in the
+// device data folder (WAREHOUSE_DEVICE_DATA, else ~/.warehouse-device), so they survive a restart as on a phone.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,20 +54,27 @@ namespace Xamarin.Essentials
         }
     }
 
+    /// <summary>The device's data folder, read on each use: WAREHOUSE_DEVICE_DATA, else ~/.warehouse-device.</summary>
+    public static class FileSystem
+    {
+        public static string AppDataDirectory
+        {
+            get
+            {
+                var folder = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_DATA");
+                return string.IsNullOrEmpty(folder)
+                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".warehouse-device")
+                    : folder;
+            }
+        }
+    }
+
     // One JSON object per file; each call reads the file, so a restarted app (or another data folder) sees what is there.
     static class DeviceFile
     {
         static readonly object Gate = new object();
 
-        static string PathOf(string file)
-        {
-            var folder = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_DATA");
-            if (string.IsNullOrEmpty(folder))
-            {
-                folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".warehouse-device");
-            }
-            return Path.Combine(folder, file);
-        }
+        static string PathOf(string file) => Path.Combine(FileSystem.AppDataDirectory, file);
 
         public static T Read<T>(string file, Func<Dictionary<string, JsonElement>, T> read)
         {
