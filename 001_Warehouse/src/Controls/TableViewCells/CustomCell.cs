@@ -1,3 +1,4 @@
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Warehouse.Controls.TableViewCells
@@ -130,6 +131,80 @@ namespace Warehouse.Controls.TableViewCells
                     _caption.WidthRequest = -1;
                     break;
             }
+        }
+    }
+
+    /// <summary>
+    /// Base of the rows whose input can be empty and be finished: Placeholder shows while it is
+    /// empty, and finishing it (Return in a text field, closing a picker) runs ReturnCommand with
+    /// ReturnCommandParameter. ReturnType is the Return key a text field shows.
+    /// </summary>
+    public class InputCell : CustomCell
+    {
+        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
+            typeof(InputCell), null, propertyChanged: (b, o, n) => ((InputCell)b).OnPlaceholderChanged());
+
+        public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType),
+            typeof(InputCell), ReturnType.Default);
+
+        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand),
+            typeof(InputCell));
+
+        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object),
+            typeof(InputCell));
+
+        public string Placeholder
+        {
+            get => (string)GetValue(PlaceholderProperty);
+            set => SetValue(PlaceholderProperty, value);
+        }
+
+        public ReturnType ReturnType
+        {
+            get => (ReturnType)GetValue(ReturnTypeProperty);
+            set => SetValue(ReturnTypeProperty, value);
+        }
+
+        public ICommand ReturnCommand
+        {
+            get => (ICommand)GetValue(ReturnCommandProperty);
+            set => SetValue(ReturnCommandProperty, value);
+        }
+
+        public object ReturnCommandParameter
+        {
+            get => GetValue(ReturnCommandParameterProperty);
+            set => SetValue(ReturnCommandParameterProperty, value);
+        }
+
+        /// <summary>
+        /// A text field bound to the cell's Placeholder and Return properties; Entry runs its
+        /// ReturnCommand on Completed.
+        /// </summary>
+        protected Entry CreateEntry()
+        {
+            var entry = new Entry();
+            entry.SetDynamicResource(Entry.TextColorProperty, "DefaultTextColor");
+            entry.SetDynamicResource(Entry.PlaceholderColorProperty, "DefaultPlaceHolderColor");
+            Bind(entry, Entry.PlaceholderProperty, nameof(Placeholder));
+            Bind(entry, Entry.ReturnTypeProperty, nameof(ReturnType));
+            Bind(entry, Entry.ReturnCommandProperty, nameof(ReturnCommand));
+            Bind(entry, Entry.ReturnCommandParameterProperty, nameof(ReturnCommandParameter));
+            return entry;
+        }
+
+        /// <summary>Runs ReturnCommand with ReturnCommandParameter, as a picker does when it closes.</summary>
+        protected void RunReturnCommand()
+        {
+            if (ReturnCommand != null && ReturnCommand.CanExecute(ReturnCommandParameter))
+                ReturnCommand.Execute(ReturnCommandParameter);
+        }
+
+        /// <summary>The placeholder as a date or time format: quoted, it prints as it is.</summary>
+        protected string PlaceholderFormat => "'" + (Placeholder ?? "").Replace("'", "") + "'";
+
+        protected virtual void OnPlaceholderChanged()
+        {
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Warehouse.Controls.TableViewCells
@@ -9,22 +8,10 @@ namespace Warehouse.Controls.TableViewCells
     /// picker on an empty row takes the date it shows. Closing the picker runs ReturnCommand with
     /// ReturnCommandParameter.
     /// </summary>
-    public class DatePickerCell : CustomCell
+    public class DatePickerCell : InputCell
     {
         public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime?),
             typeof(DatePickerCell), null, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((DatePickerCell)b).UpdatePicker());
-
-        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
-            typeof(DatePickerCell), null, propertyChanged: (b, o, n) => ((DatePickerCell)b).UpdatePicker());
-
-        public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType),
-            typeof(DatePickerCell), ReturnType.Default);
-
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand),
-            typeof(DatePickerCell));
-
-        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object),
-            typeof(DatePickerCell));
 
         private readonly DatePicker _picker;
 
@@ -32,30 +19,6 @@ namespace Warehouse.Controls.TableViewCells
         {
             get => (DateTime?)GetValue(DateProperty);
             set => SetValue(DateProperty, value);
-        }
-
-        public string Placeholder
-        {
-            get => (string)GetValue(PlaceholderProperty);
-            set => SetValue(PlaceholderProperty, value);
-        }
-
-        public ReturnType ReturnType
-        {
-            get => (ReturnType)GetValue(ReturnTypeProperty);
-            set => SetValue(ReturnTypeProperty, value);
-        }
-
-        public ICommand ReturnCommand
-        {
-            get => (ICommand)GetValue(ReturnCommandProperty);
-            set => SetValue(ReturnCommandProperty, value);
-        }
-
-        public object ReturnCommandParameter
-        {
-            get => GetValue(ReturnCommandParameterProperty);
-            set => SetValue(ReturnCommandParameterProperty, value);
         }
 
         public DatePickerCell()
@@ -73,8 +36,12 @@ namespace Warehouse.Controls.TableViewCells
             if (Date == null)
                 Date = _picker.Date;
 
-            if (ReturnCommand != null && ReturnCommand.CanExecute(ReturnCommandParameter))
-                ReturnCommand.Execute(ReturnCommandParameter);
+            RunReturnCommand();
+        }
+
+        protected override void OnPlaceholderChanged()
+        {
+            UpdatePicker();
         }
 
         private void UpdatePicker()
@@ -89,8 +56,7 @@ namespace Warehouse.Controls.TableViewCells
             }
             else
             {
-                // A quoted format prints the placeholder as it is.
-                _picker.Format = "'" + (Placeholder ?? "").Replace("'", "") + "'";
+                _picker.Format = PlaceholderFormat;
             }
         }
     }

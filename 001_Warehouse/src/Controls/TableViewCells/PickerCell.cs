@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Warehouse.Controls.TableViewCells
@@ -10,22 +8,13 @@ namespace Warehouse.Controls.TableViewCells
     /// show for each item (the item's text when empty). Closing the picker runs ReturnCommand with
     /// ReturnCommandParameter.
     /// </summary>
-    public class PickerCell : CustomCell
+    public class PickerCell : InputCell
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IList),
             typeof(PickerCell));
 
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object),
             typeof(PickerCell), null, BindingMode.TwoWay);
-
-        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
-            typeof(PickerCell));
-
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand),
-            typeof(PickerCell));
-
-        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object),
-            typeof(PickerCell));
 
         private readonly Picker _picker;
         private string _itemDisplayBinding;
@@ -40,24 +29,6 @@ namespace Warehouse.Controls.TableViewCells
         {
             get => GetValue(SelectedItemProperty);
             set => SetValue(SelectedItemProperty, value);
-        }
-
-        public string Placeholder
-        {
-            get => (string)GetValue(PlaceholderProperty);
-            set => SetValue(PlaceholderProperty, value);
-        }
-
-        public ICommand ReturnCommand
-        {
-            get => (ICommand)GetValue(ReturnCommandProperty);
-            set => SetValue(ReturnCommandProperty, value);
-        }
-
-        public object ReturnCommandParameter
-        {
-            get => GetValue(ReturnCommandParameterProperty);
-            set => SetValue(ReturnCommandParameterProperty, value);
         }
 
         public string ItemDisplayBinding
@@ -78,14 +49,8 @@ namespace Warehouse.Controls.TableViewCells
             Bind(_picker, Picker.ItemsSourceProperty, nameof(ItemsSource));
             Bind(_picker, Picker.SelectedItemProperty, nameof(SelectedItem), BindingMode.TwoWay);
             Bind(_picker, Picker.TitleProperty, nameof(Placeholder));
-            _picker.Unfocused += OnPickerClosed;
+            _picker.Unfocused += (s, e) => RunReturnCommand();
             SetInput(_picker);
-        }
-
-        private void OnPickerClosed(object sender, EventArgs e)
-        {
-            if (ReturnCommand != null && ReturnCommand.CanExecute(ReturnCommandParameter))
-                ReturnCommand.Execute(ReturnCommandParameter);
         }
     }
 }

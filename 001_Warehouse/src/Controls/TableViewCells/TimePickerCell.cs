@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Warehouse.Controls.TableViewCells
@@ -10,22 +9,10 @@ namespace Warehouse.Controls.TableViewCells
     /// the picker on an empty row takes the time it shows. Closing the picker runs ReturnCommand
     /// with ReturnCommandParameter.
     /// </summary>
-    public class TimePickerCell : CustomCell
+    public class TimePickerCell : InputCell
     {
         public static readonly BindableProperty TimeProperty = BindableProperty.Create(nameof(Time), typeof(TimeSpan?),
             typeof(TimePickerCell), null, BindingMode.TwoWay, propertyChanged: (b, o, n) => ((TimePickerCell)b).UpdatePicker());
-
-        public static readonly BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
-            typeof(TimePickerCell), null, propertyChanged: (b, o, n) => ((TimePickerCell)b).UpdatePicker());
-
-        public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType),
-            typeof(TimePickerCell), ReturnType.Default);
-
-        public static readonly BindableProperty ReturnCommandProperty = BindableProperty.Create(nameof(ReturnCommand), typeof(ICommand),
-            typeof(TimePickerCell));
-
-        public static readonly BindableProperty ReturnCommandParameterProperty = BindableProperty.Create(nameof(ReturnCommandParameter), typeof(object),
-            typeof(TimePickerCell));
 
         private readonly TimePicker _picker;
         private bool _updating;
@@ -34,30 +21,6 @@ namespace Warehouse.Controls.TableViewCells
         {
             get => (TimeSpan?)GetValue(TimeProperty);
             set => SetValue(TimeProperty, value);
-        }
-
-        public string Placeholder
-        {
-            get => (string)GetValue(PlaceholderProperty);
-            set => SetValue(PlaceholderProperty, value);
-        }
-
-        public ReturnType ReturnType
-        {
-            get => (ReturnType)GetValue(ReturnTypeProperty);
-            set => SetValue(ReturnTypeProperty, value);
-        }
-
-        public ICommand ReturnCommand
-        {
-            get => (ICommand)GetValue(ReturnCommandProperty);
-            set => SetValue(ReturnCommandProperty, value);
-        }
-
-        public object ReturnCommandParameter
-        {
-            get => GetValue(ReturnCommandParameterProperty);
-            set => SetValue(ReturnCommandParameterProperty, value);
         }
 
         public TimePickerCell()
@@ -81,8 +44,12 @@ namespace Warehouse.Controls.TableViewCells
             if (Time == null)
                 Time = _picker.Time;
 
-            if (ReturnCommand != null && ReturnCommand.CanExecute(ReturnCommandParameter))
-                ReturnCommand.Execute(ReturnCommandParameter);
+            RunReturnCommand();
+        }
+
+        protected override void OnPlaceholderChanged()
+        {
+            UpdatePicker();
         }
 
         private void UpdatePicker()
@@ -98,8 +65,7 @@ namespace Warehouse.Controls.TableViewCells
             }
             else
             {
-                // A quoted format prints the placeholder as it is.
-                _picker.Format = "'" + (Placeholder ?? "").Replace("'", "") + "'";
+                _picker.Format = PlaceholderFormat;
             }
             _updating = false;
         }
