@@ -22,23 +22,11 @@ namespace WarehouseDevice
     /// </summary>
     public sealed class Phone
     {
-        public Phone()
-        {
-            Manufacturer = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_MANUFACTURER");
-            Brand = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_BRAND");
-        }
-
-        /// <summary>Android's Build.Manufacturer for the app (which picks its scanners by it); set before Start.</summary>
-        public string Manufacturer { get; set; }
-
-        /// <summary>Android's Build.Brand for the app; set before Start.</summary>
-        public string Brand { get; set; }
-
         /// <summary>The longest an action waits for the app to settle.</summary>
-        public TimeSpan Timeout { get; set; } = TimeSpan.FromSeconds(20);
+        public TimeSpan Timeout { get; } = TimeSpan.FromSeconds(20);
 
         /// <summary>How long the screen must stay the same to count as settled.</summary>
-        public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(300);
+        public TimeSpan Quiet { get; } = TimeSpan.FromMilliseconds(300);
 
         public MainActivity Activity { get; private set; }
 
@@ -48,11 +36,14 @@ namespace WarehouseDevice
         /// <summary>The app has ended (Back on its first page, or Stop).</summary>
         public bool IsClosed { get; private set; }
 
-        /// <summary>Creates MainActivity and runs OnCreate, OnStart and OnResume, as Android starts the app.</summary>
+        /// <summary>
+        /// Creates MainActivity and runs OnCreate, OnStart and OnResume, as Android starts the app. The device's maker
+        /// (Build.Manufacturer and Build.Brand, by which the app picks its scanners) comes from the environment.
+        /// </summary>
         public string Start()
         {
-            Build.Manufacturer = Manufacturer;
-            Build.Brand = Brand;
+            Build.Manufacturer = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_MANUFACTURER");
+            Build.Brand = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_BRAND");
             PhoneScreen.RunOnUiThread(() => Activity = new MainActivity());
             Activity.PerformCreate(null);
             Activity.PerformStart();
