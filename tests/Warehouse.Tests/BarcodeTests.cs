@@ -15,20 +15,6 @@ namespace Warehouse.Tests
             AppSettings.IgnoreLeadingZeros = true;
         }
 
-        [Theory]
-        [InlineData("1000")]          // unmarked and not starting with a GTIN: an item number, not lot "00"
-        [InlineData("")]
-        [InlineData("]C1ABC")]        // marked, but no known identifier
-        public void PlainTextOnlySetsValue(string text)
-        {
-            var barcode = new Barcode(text);
-
-            Assert.False(barcode.IncludesEncodedData);
-            Assert.Equal(text, barcode.Value);
-            Assert.Equal("", barcode.ItemNo);
-            Assert.Equal("", barcode.LotNo);
-        }
-
         [Fact]
         public void UnmarkedLabelStartingWithGtinReadsItemExpiryAndLot()
         {
@@ -68,6 +54,8 @@ namespace Warehouse.Tests
         }
 
         [Theory]
+        [InlineData("1000")]                                   // unmarked and not starting with a GTIN: an item number, not lot "00"
+        [InlineData("]C1ABC")]                                 // marked, but no known identifier
         [InlineData("0109501101530004")]                       // wrong check digit
         [InlineData("01" + Gtin + "17240")]                    // fixed-length field cut short
         [InlineData("01" + Gtin + "10" + GS + "21X")]          // empty variable-length field

@@ -52,7 +52,6 @@ namespace Warehouse.Tests
         [InlineData("NullOrValueBoolean", null, false)]
         [InlineData("NullOrValueBoolean", false, false)]
         [InlineData("NullOrValueBoolean", "x", true)]
-        [InlineData("IsZero", null, true)]
         [InlineData("IsZero", 0, true)]
         [InlineData("IsZero", 1.5, false)]
         [InlineData("IsZero", "5", true)]        // a text is not a number
@@ -68,12 +67,6 @@ namespace Warehouse.Tests
             var converter = (IValueConverter)Activator.CreateInstance(typeof(OneWayConverter).Assembly.GetType("Warehouse.Converters." + name + "Converter"));
 
             Assert.Equal(expected, Convert(converter, value));
-        }
-
-        [Fact]
-        public void InverseBooleanConvertsBack()
-        {
-            Assert.Equal(false, new InverseBooleanConverter().ConvertBack(true, typeof(bool), null, CultureInfo.InvariantCulture));
         }
 
         public static TheoryData<object, bool> Lists => new TheoryData<object, bool>

@@ -20,4 +20,27 @@ namespace Warehouse.Tests
             Environment.SetEnvironmentVariable("WAREHOUSE_DEVICE_DATA", dir);
         }
     }
+
+    /// <summary>
+    /// The phone's Xamarin.Forms platform, started once as MainActivity starts it, so that DependencyService finds
+    /// the head's services (HTTP handler, ...) and Application can be created.
+    /// </summary>
+    static class Phone
+    {
+        private static readonly object Gate = new object();
+        private static bool _started;
+
+        public static void Start()
+        {
+            lock (Gate)
+            {
+                if (_started)
+                    return;
+                // The head's assembly is loaded before DependencyService first looks for [assembly: Dependency].
+                _ = typeof(Warehouse.Droid.MainActivity).Assembly;
+                Xamarin.Forms.Forms.Init(new Android.App.Activity(), null);
+                _started = true;
+            }
+        }
+    }
 }

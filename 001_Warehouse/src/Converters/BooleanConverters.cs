@@ -5,18 +5,13 @@ using System.Globalization;
 namespace Warehouse.Converters
 {
     /// <summary>
-    /// True becomes false and false becomes true, both ways.
+    /// True becomes false and false becomes true.
     /// </summary>
     public class InverseBooleanConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return !(value is bool b && b);
-        }
-
-        public override object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return Convert(value, targetType, parameter, culture);
         }
     }
 
