@@ -352,7 +352,8 @@ namespace NavServer
             {
                 var segments = Segments(kind, doc, line);
                 var lineEntries = entries.Where(e => I(e, "LineNo") == I(line, "LineNo")).ToList();
-                foreach (var segment in segments.Where(s => s.Outstanding > 0 && (s.Track != null) == tracking))
+                // The line sets list every segment, the tracking sets only those with an assigned lot or serial no.
+                foreach (var segment in segments.Where(s => s.Outstanding > 0 && (!tracking || s.Track != null)))
                 {
                     var parent = Row(kind, doc, segment);
                     var parentEntry = lineEntries.FirstOrDefault(e => I(e, "SublineNo") == 0 && Eq(S(e, "EntryNoGuid"), segment.DefaultId));
@@ -543,8 +544,14 @@ namespace NavServer
                 foreach (var plate in plates)
                     plateBuffer.Remove(plate);
                 var lines = Arr(doc, "Lines");
+                var specs = Arr(_db, "WHSLicensePlateSpecifications");
                 foreach (var line in Lines(doc).Where(l => Segments(kind, doc, l).All(s => s.Outstanding <= 0)).ToList())
+                {
                     lines.Remove(line);
+                    // A licence plate's specification goes with its line.
+                    foreach (var spec in specs.Where(sp => Eq(S(sp, "No"), no) && I(sp, "IntDocType") == DocIntType(kind, doc) && I(sp, "LineNo") == I(line, "LineNo")).ToList())
+                        specs.Remove(spec);
+                }
                 if (lines.Count == 0)
                     Arr(_db["Documents"], kind.Name).Remove(doc);
                 doc["AssignedUserId"] = "";

@@ -23,7 +23,7 @@ namespace Warehouse.Tests
             s.Do("scan LOT-A");
             s.Do("scan 2000000000060");
             s.Do("scan SN-003");
-            s.Do("scan B-01");
+            Assert.DoesNotContain("Euro Pallet", s.Do("scan B-01"));    // a plate moves whole, not as a take line
             s.Do("scan LP0001");
             s.Do("tap " + WarehouseStrings.MoveTheLicensePlate);
 

@@ -65,6 +65,50 @@ namespace Warehouse.Tests
             Assert.Empty(store.Query("WHSLicensePlateLines", "ADMIN"));     // the plate went with its document
         }
 
+        // A new plate on a take document needs no bin, also as the server gives it back after a send; clearing it then
+        // deletes the plate's own entry on the server, not the read-buffer entry of the same number (the paper's).
+        [Fact]
+        public void NewLicensePlateOfATakeDocumentIsSentAndCleared()
+        {
+            using var s = OpenAtMain("Outbound Transfers", "TR1001");
+            s.Do("tap Lock");
+            s.Do("tap OK");
+            s.Do("tap AddLicensePlateCommand");
+            s.Do("type SelectedLicensePlateType Carton box");
+            s.Do("tap LP0004");
+            s.Do("tap OK");
+            s.Do("scan A-01");
+            s.Do("scan 2000000000039");
+            s.Do("type Quantity 4");
+            s.Do("tap Send");
+            Assert.Contains("Carton Box |  1 / 1  | LP0004", s.Do("tap 1"));
+            s.Do("tap 1 Delete");
+            s.Do("tap 1 Delete");
+            s.Do("tap Send");
+            var screen = s.Do("tap 1");
+            Assert.Matches(@"4 / 4 +\| 1100", screen);
+            Assert.DoesNotContain("LP0004", screen);
+        }
+
+        // The plate specified for PO1002 goes with its line: registered with the plate placed, the order is gone.
+        [Fact]
+        public void SpecifiedLicensePlateGoesWithItsDocument()
+        {
+            using var s = OpenAtMain("Purchase Orders", "PO1002");
+            s.Do("tap Lock");
+            s.Do("tap OK");
+            s.Do("scan B-01");
+            s.Do("tap Pending in bin");
+            s.Do("tap All");
+            s.Do("tap Euro Pallet");
+            s.Do("tap +");
+            s.Do("tap Send");
+            s.Do("tap Packaging undamaged? *");
+            s.Do("type DN- DN-77");
+            s.Do("tap Send");
+            Assert.DoesNotContain("PO1002", s.Do("tap " + WarehouseStrings.SendAndRegister));
+        }
+
         [Fact]
         public void QuestionnairesOfTheLineAndTheDocumentAreAnsweredBeforeSending()
         {
@@ -76,7 +120,8 @@ namespace Warehouse.Tests
             s.Do("type Seal 4711");
             s.Do("back");
             Assert.Contains("[Send] (disabled)", s.Do("tap Send"));         // the document's required question
-            Assert.Contains("[Send] (disabled)", s.Do("type Seal 12a"));    // not digits only
+            Assert.DoesNotContain("(disabled)", s.Do("type Seal 4711"));
+            Assert.Contains("[Send] (disabled)", s.Do("type Seal 12a"));    // not digits only, though 4711 is kept
             Assert.DoesNotContain("(disabled)", s.Do("type Seal 0815"));
             s.Do("tap Send");
             s.Do("tap Send and register");

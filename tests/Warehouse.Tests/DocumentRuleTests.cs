@@ -37,6 +37,19 @@ namespace Warehouse.Tests
             Assert.Matches(@"1 / 1 +\| 1300 \| SN-201", s.Do("scan ]C10102000000000060" + "21SN-201"));
         }
 
+        // A serial number assigned to the line counts only once it is scanned, and one the document does not hold is refused.
+        [Fact]
+        public void AssignedSerialCountsOnlyWhenScanned()
+        {
+            using var s = DocumentTests.Open("Purchase Returns", "PR1002");
+            s.Do("scan A-02");
+            Assert.Matches(@"0 / 1 +\| 1300 \| SN-002", s.Do("scan 2000000000060"));
+            var screen = s.Do("scan SN-003");
+            Assert.Contains(WarehouseStrings.TrackingNumberNotFound, screen);
+            Assert.Matches(@"0 / 1 +\| 1300 \| SN-002", screen);
+            Assert.Matches(@"1 / 1 +\| 1300 \| SN-002", s.Do("scan SN-002"));
+        }
+
         [Fact]
         public void QuantitiesStopAtTheOutstandingTheStockAndWhatWasTaken()
         {

@@ -30,6 +30,9 @@ namespace Warehouse.Tests
             Assert.Contains("== RE0001 ==", s.Do("tap RE0001"));
             s.Do("back");
             s.Do("back");
+            s.Do("scan 2000000000053");
+            Assert.Contains("SR1002 |  2", s.Do("tap ItemInfoDocumentsSubpage"));    // its lot is assigned
+            s.Do("back");
 
             s.Do("tap " + WarehouseStrings.ItemSearch);
             var byNo = s.Do("type SearchNo 100");

@@ -63,6 +63,10 @@ namespace Warehouse.Tests
             s.Do("scan 2000000000039");
             s.Do("scan B-02");
             Assert.Contains(WarehouseStrings.LineAssignedToADifferentBin, s.Do("type Quantity 5"));
+
+            // A scan counts in the line's unit: a box, then one piece of five.
+            Assert.Contains("Printer Paper A4 500 sheets |  1  | 1100 | BOX", s.Do("scan 2000000000046"));
+            Assert.Contains("Printer Paper A4 500 sheets |  1.2  | 1100 | BOX", s.Do("scan 2000000000039"));
         }
     }
 }

@@ -406,7 +406,7 @@ namespace Warehouse.Controls
 			bool missingAnswers = false;
 			foreach (QuestionAnswerViewModel qa in Answers)
 			{
-				errors = errors || !qa.Answer.IsValid;
+				errors = errors || qa.Error;
 				// A missing answer counts only for required questions. An empty optional answer
 				// never sets this flag.
 				missingAnswers = missingAnswers || (qa.Question.Required && qa.Answer.IsEmpty);

@@ -69,7 +69,9 @@ namespace Warehouse.Helpers
 			// A follow-up scan only joins the previous item if it comes within
 			// _multiBarcodeScanTimeout seconds (10) and tracking setup is not ignored.
 			var activeLastItemScan = !ignoreTrackingSetup && _lastItemScanInfo != null && ((DateTime.Now - _lastItemScanInfo.ReadOn).TotalSeconds <= _multiBarcodeScanTimeout);
-			var item = FindItemAndApplyValues(barcode);
+			// An item reference carries its own unit, so it is matched before the item's no or
+			// GTIN, which stand for the base unit.
+			var item = await FindItemBarcodeAndApplyValues(barcode, false) ?? FindItemAndApplyValues(barcode);
 			if (item == null)
 			{
 				// While a previous scan is still active, nothing is downloaded, so an unknown

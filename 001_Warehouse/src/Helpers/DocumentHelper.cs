@@ -328,7 +328,11 @@ namespace Warehouse.Helpers
 
             // If we couldn't find any line for the barcode we just return the first line
             // with the selected bin code and license plate id. That way we will create a
-            // new line later outside this method.
+            // new line later outside this method. A lot or serial no the document doesn't
+            // hold is never put beside an assigned one.
+            if (barcode.HasLotOrSerialNo)
+                lines = lines.Where(ln => !ln.LockedLotNo && !ln.LockedSerialNo).ToList();
+
             matchingLine ??= lines.FirstOrDefault(ln =>
                 ln.SelectedBinCode == selectedBinCode && ln.SelectedLicensePlateId == selectedLicensePlateId);
 

@@ -1959,7 +1959,7 @@ namespace Warehouse.ViewModels
                 // is later sent as a new line.
                 if (parentLine.ServerEntryNo > 0)
                 {
-                    SelectedDocument.DeletedLines.Add(parentLine.ServerEntryNo);
+                    (parentLine.IsContainer ? SelectedDocument.DeletedLicensePlates : SelectedDocument.DeletedLines).Add(parentLine.ServerEntryNo);
                     SelectedDocument.Modified = true;
 
                     parentLine.ServerEntryNo = 0;
@@ -2317,12 +2317,14 @@ namespace Warehouse.ViewModels
             if (SelectedLine == null && barcode == null)
                 return;
 
+            // The scan itself must carry the tracking: a lot or serial no assigned to the line is
+            // no proof that this one was scanned.
             if (SelectedItem != null && SelectedItem.IsTrackingRequired(SelectedDocument.DocType, out var serialNoRequired, out var lotNoRequired))
             {
-                if (serialNoRequired && string.IsNullOrEmpty(SelectedLine.SerialNo))
+                if (serialNoRequired && string.IsNullOrEmpty(barcode.SerialNo))
                     return;
 
-                if (lotNoRequired && string.IsNullOrEmpty(SelectedLine.LotNo))
+                if (lotNoRequired && string.IsNullOrEmpty(barcode.LotNo))
                     return;
             }
 

@@ -1074,9 +1074,10 @@ namespace Warehouse.ViewModels.AdHocMovements
             foreach (var binContent in binContents)
             {
                 // Stock inside a container is only offered when that plate is selected. Loose
-                // stock is only offered when no plate is selected.
+                // stock is only offered when no plate is selected. A plate itself is moved whole,
+                // never as a take line.
                 var licensePlateMatch = SelectedLicensePlate != null && binContent.LicensePlateId == SelectedLicensePlate.Id;
-                var looseContentMatch = SelectedLicensePlate == null && !binContent.InsideContainer;
+                var looseContentMatch = SelectedLicensePlate == null && !binContent.InsideContainer && !binContent.IsContainer;
                 if (binContent.Quantity > 0 && (licensePlateMatch || looseContentMatch) )
                 {
                     var line = CreateTakeLine(

@@ -404,7 +404,10 @@ namespace Warehouse.ViewModels.Inventory
         private void AddQuantityOnBarcodeRead(Barcode barcode)
         {
             if (SelectedLine == null && barcode == null) { return; }
-            SelectedQuantity = BarcodeHelper.AddQuantity(SelectedQuantity, 1, barcode);
+            // The scan is counted in the line's unit, whose factor is known from the item's barcodes.
+            var line = SelectedLine;
+            var qtyPerUnitOfMeasure = line == null ? 1 : _realm.All<ItemBarcode>().FirstOrDefault(ib => ib.ItemNo == line.ItemNo && ib.UnitOfMeasureCode == line.UnitOfMeasureCode)?.QtyPerUnitOfMeasure ?? 1;
+            SelectedQuantity = BarcodeHelper.AddQuantity(SelectedQuantity, qtyPerUnitOfMeasure, barcode);
         }
 
         private async Task<InventoryLine> AddLineToList(Barcode barcode)

@@ -174,6 +174,8 @@ namespace Warehouse.ViewModels.Questionnaires
 					return;
 				_error = value;
 				OnPropertyChanged();
+				// An invalid value is not stored, but the page is told of the error all the same.
+				OnAnswerUpdated();
 			}
 		}
 		public string ErrorMessage

@@ -25,12 +25,13 @@ namespace Warehouse.Services.Nav.OData.Models.LicensePlates
         public string LotNo => "";
         public string SerialNo { get; set; }
         /// <summary>
-        /// A plate counts as selected, with quantity 1, once a bin is set; this also drives
+        /// A plate counts as selected, with quantity 1, once a bin is set, and a plate that is
+        /// taken from the start (it needs no bin, as when it was added); this also drives
         /// Completed.
         /// </summary>
-        public decimal SelectedQuantity => !string.IsNullOrEmpty(BinCode) ? 1 : 0;
+        public decimal SelectedQuantity => !string.IsNullOrEmpty(BinCode) || ActionType == App.OptionLabels.Take ? 1 : 0;
         public decimal SelectedQuantityBase => SelectedQuantity;
-        public bool Completed => !string.IsNullOrEmpty(BinCode);
+        public bool Completed => SelectedQuantity > 0;
         public int IntDocType { get; set; }
         /// <summary>
         /// The action is derived from the document type, so IntDocType must hold a valid
