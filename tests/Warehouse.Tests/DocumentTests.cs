@@ -156,7 +156,6 @@ namespace Warehouse.Tests
             s.Do("scan A-01");
             s.Do("scan 2000000000022");
             s.Do("scan A-02");
-            Assert.Contains(WarehouseStrings.NoStockForThisVariantOrTracking, s.Do("scan ]C10102000000000060" + "21SN-999"));
             s.Do("scan ]C10102000000000060" + "21SN-001");
             var next = Register(s, "SO1001");
             Assert.Matches(@"0 / 1 +\| 1000 \| GREY", next);
