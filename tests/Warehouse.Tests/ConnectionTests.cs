@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Realms;
 using Warehouse.Models.DocumentLines;
+using Warehouse.Resources;
 using Warehouse.Services.Nav;
 using Warehouse.Services.Sync;
 using Xunit;
@@ -100,6 +101,22 @@ namespace Warehouse.Tests
 
             s.Do("tap Sign in");
             s.Until("== Home ==");
+        }
+
+        [Fact]
+        public void OnlineShowsARefusedAccountOrAnUnreachableServerOnTheSignInStep()
+        {
+            using var s = new Session(("WAREHOUSE_M365_USER", "nobody@warehouse.test"));
+            File.WriteAllText(Path.Combine(s.DataDir, "preferences.json"), $"{{\"CloudServerAddress\":\"http://localhost:{s.Server.ODataPort}/\"}}");
+            s.Start();
+            s.Do("tap Server Connection");
+            s.Do("tap Start");
+            s.Do("tap Business Central Online");
+            s.Do("tap Next");
+            s.Do("tap Sign in");
+            Assert.Contains(WarehouseStrings.Unauthorized, s.Do("tap Next"));
+            s.Server.Stop();
+            Assert.DoesNotContain("crash:", s.Do("tap Next"));
         }
 
         [Fact]

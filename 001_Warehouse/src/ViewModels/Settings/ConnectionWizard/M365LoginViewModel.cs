@@ -138,7 +138,7 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 				PageNavigationEnabled = false;
 				var instancesResponse = await GetAvailableBcOnlineInstances();
 				PageNavigationEnabled = true;
-				// A WebException leaves ErrorMessage set and a null response, which this check
+				// A failed request leaves ErrorMessage set and a null response, which this check
 				// rejects.
 				if (CheckAvailableEnvironments(instancesResponse))
 				{
@@ -167,10 +167,8 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 				{
 					if (!webResponse.IsSuccessStatusCode)
 					{
-						var message = await ConnectionExceptionHelper.GetFriendlyErrorFromHttpResponse(webResponse, ConnectionExceptionHelper.RequestType.OData);
-						// Non-success statuses are raised as exceptions and are not caught by the
-						// WebException handler below.
-						throw new WarehouseConnectionException(webResponse, message);
+						ErrorMessage = await ConnectionExceptionHelper.GetFriendlyErrorFromHttpResponse(webResponse, ConnectionExceptionHelper.RequestType.OData);
+						return null;
 					}
 					using (var stream = new System.IO.StreamReader(await webResponse.Content.ReadAsStreamAsync()))
 					using (var reader = new JsonTextReader(stream))
@@ -180,7 +178,7 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 					}
 				}
 			}
-			catch (System.Net.WebException exception)
+			catch (Exception exception) when (exception is System.Net.WebException || exception is HttpRequestException)
 			{
 				ErrorMessage = exception.Message;
 				return null;
