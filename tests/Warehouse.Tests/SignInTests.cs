@@ -44,8 +44,10 @@ namespace Warehouse.Tests
             Assert.Contains("== Companies ==", s.Do("tap Demo Warehouse Ltd"));
             Assert.Contains("Company\n[Demo Warehouse Ltd]", s.Do("tap Demo Warehouse Ltd"));
 
-            // Restore takes back unsaved edits; Sign out clears the stored credentials for good.
+            // Reload downloads the companies again with edited credentials; Restore takes back unsaved edits; Sign out
+            // clears the stored credentials for good.
             s.Do("type UsernameEntry clerk");
+            Assert.Contains(WarehouseStrings.Unauthorized, s.Do("tap ReloadButton"));
             Assert.Contains("<UsernameEntry: \"admin\">", s.Do("tap RestoreCredentialsButton"));
             s.Do("tap Sign out");
             Assert.Contains("<UsernameEntry: (User name)>", s.Do("tap RestoreCredentialsButton"));

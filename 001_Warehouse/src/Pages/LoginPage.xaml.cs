@@ -33,7 +33,6 @@ namespace Warehouse.Pages
             ClearCredentialsButton.IsEnabled = check && (BindingContext as LoginViewModel).ControlsEnabled;
             RestoreCredentialsButton.IsEnabled = !check && (BindingContext as LoginViewModel).ControlsEnabled;
 #endif
-            ReloadButton.IsEnabled = (BindingContext as LoginViewModel)?.ReloadVisible == true && (BindingContext as LoginViewModel).ControlsEnabled;
             AcceptLoginButton.IsEnabled = (BindingContext as LoginViewModel).ControlsEnabled;
         }
     }
