@@ -67,6 +67,7 @@ namespace Warehouse.Tests
             var synced = s.Do("tap DownloadSelectedCommand");
             Assert.Matches(@"Bins[^\n]*Last synced", synced);
             Assert.Matches(@"Items[^\n]*Could not connect", synced);
+            Assert.Matches(@"Barcodes[^\n]*Last synced", s.Do("tap DownloadCommand"));
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Warehouse.Services.Nav.OData
             }
 
             IsSyncing = true;
-            
+            ErrorMessage = null;
 
             try
             {
