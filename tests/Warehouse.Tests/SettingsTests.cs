@@ -45,6 +45,18 @@ namespace Warehouse.Tests
         }
 
         [Fact]
+        public void TheSyncPageFollowsALanguageChangeAfterSignIn()
+        {
+            using var s = new Session();
+            s.SignIn();
+            s.Do("tap GoToSettingsCommand");
+            s.Do("type Language Español");
+            s.Do("tap AcceptLoginButton");
+            var barcodes = WarehouseStrings.ResourceManager.GetString("Barcodes", CultureInfo.GetCultureInfo("es-ES"));
+            Assert.Contains(barcodes + " |", s.Do("tap GoToSyncPanelCommand"));
+        }
+
+        [Fact]
         public void ThemeAndLayoutFollowTheDeviceAtStartAndResume()
         {
             static void Device(string theme, string display, string density)

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using Warehouse.Helpers;
 using Warehouse.Models;
 using Warehouse.Resources;
+using Warehouse.Services.Sync;
 using Xamarin.Forms;
 
 namespace Warehouse.ViewModels.Settings
@@ -386,6 +387,7 @@ namespace Warehouse.ViewModels.Settings
 			AppSettings.Language = language.Id;
 
 			WarehouseStrings.Culture = AppSettings.ActiveCultureInfo;
+			SyncManager.UpdateDescriptions();
 			((App)Application.Current).SetLoginAsMainPage();
 		}
 
