@@ -54,11 +54,14 @@ namespace Warehouse.Tests
         public void QuantitiesStopAtTheOutstandingTheStockAndWhatWasTaken()
         {
             using var s = DocumentTests.Open("Purchase Orders", "PO1001");
+            // The quantity panel says why nothing can be entered yet, then the most still outstanding.
+            Assert.Contains(WarehouseStrings.NoBinSelected, s.Screen);
             s.Do("scan A-01");
             s.Do("scan 2000000000039");
             var screen = s.Do("type Quantity 11");      // over-receipt up to 12 is allowed, with a warning
             Assert.Contains(WarehouseStrings.ExcessQuantityEntered, screen);
             Assert.Matches(@"11 / 10 +\| 1100", screen);
+            Assert.Contains("<Quantity: \"11\"> / 10", screen);
             screen = s.Do("type Quantity 13");
             Assert.Contains(WarehouseStrings.NoMore, screen);
             Assert.Matches(@"11 / 10 +\| 1100", screen);

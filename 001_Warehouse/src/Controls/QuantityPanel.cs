@@ -8,7 +8,8 @@ namespace Warehouse.Controls
 {
     /// <summary>
     /// Quantity editor at the bottom of the detail pages: the selected line and bin, the action
-    /// (take or place), a quantity field with - and + buttons and the unit of measure. Quantity is
+    /// (take or place), a quantity field with - and + buttons, the most that can still be entered, the
+    /// unit of measure and, once the quantity has reached MaxQuantity, the message that explains it. Quantity is
     /// bound two-way; the view model decides whether a new quantity is accepted and, if not, sets
     /// it back, which the field then shows.
     /// </summary>
@@ -30,6 +31,8 @@ namespace Warehouse.Controls
         private readonly Label _binLabel;
         private readonly Label _modeLabel;
         private readonly Entry _quantityEntry;
+        private readonly Label _maxQuantityLabel;
+        private readonly Label _maxQuantityReachedLabel;
         private readonly FlatButton _unitOfMeasureButton;
 
         public decimal Quantity { get => (decimal)GetValue(QuantityProperty); set => SetValue(QuantityProperty, value); }
@@ -58,6 +61,8 @@ namespace Warehouse.Controls
                 TextColor = Color.White
             };
             _quantityEntry.TextChanged += OnQuantityTextChanged;
+            _maxQuantityLabel = new Label { TextColor = Color.White, VerticalTextAlignment = TextAlignment.Center };
+            _maxQuantityReachedLabel = new Label { TextColor = Color.White };
             _unitOfMeasureButton = new FlatButton { TextColor = Color.White, BackgroundColor = Color.Transparent, IsEnabled = false };
             _unitOfMeasureButton.Clicked += OnUnitOfMeasureClicked;
 
@@ -73,7 +78,8 @@ namespace Warehouse.Controls
                 Children =
                 {
                     new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _descriptionLabel, _binLabel } },
-                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _modeLabel, minusButton, _quantityEntry, plusButton, _unitOfMeasureButton } }
+                    new StackLayout { Orientation = StackOrientation.Horizontal, Children = { _modeLabel, minusButton, _quantityEntry, _maxQuantityLabel, plusButton, _unitOfMeasureButton } },
+                    _maxQuantityReachedLabel
                 }
             };
             Refresh();
@@ -121,6 +127,12 @@ namespace Warehouse.Controls
             _unitOfMeasureButton.Text = UnitOfMeasure;
             _unitOfMeasureButton.IsVisible = !string.IsNullOrEmpty(UnitOfMeasure);
             _unitOfMeasureButton.IsEnabled = CanChangeUnitOfMeasureCode;
+            // The smaller of the limit and what is still outstanding, as the edit popup shows it; none when it is 0.
+            var visibleMaxQuantity = Math.Min(MaxQuantity, OutstandingQuantity);
+            _maxQuantityLabel.Text = "/ " + visibleMaxQuantity.ToString("0.#####", CultureInfo.CurrentCulture);
+            _maxQuantityLabel.IsVisible = visibleMaxQuantity != 0;
+            _maxQuantityReachedLabel.Text = MaxQuantityReachedMessage;
+            _maxQuantityReachedLabel.IsVisible = Quantity >= MaxQuantity && !string.IsNullOrEmpty(MaxQuantityReachedMessage);
 
             // The text is only rewritten when it does not already say the quantity, so "1." stays
             // while it is being typed.
