@@ -120,6 +120,28 @@ namespace Warehouse.Tests
         }
 
         [Fact]
+        public void TheWizardOpenedFromTheSettingsReturnsToTheSignInEachTime()
+        {
+            using var s = new Session();
+            s.SignIn();
+            s.Do("tap GoToSettingsCommand");
+            s.Do("tap Environment");
+            s.Do("tap Cancel");
+            s.Do("tap Sign in");
+            s.Until("== Home ==");
+            s.Do("tap GoToSettingsCommand");
+            s.Do("tap Environment");
+            s.Do("tap Start");
+            s.Do("tap Next");
+            s.Do("scan " + s.SetupCode("clerk", "clerk"));
+            s.Do("tap Next");
+            s.Do("tap Next");
+            Assert.Contains("<UsernameEntry: \"clerk\">", s.Do("tap Confirm"));
+            s.Do("tap Sign in");
+            s.Until("== Home ==");
+        }
+
+        [Fact]
         public async Task ChangingTheConnectionRemovesTheLinesOfEveryDocumentType()
         {
             Phone.Start();

@@ -96,22 +96,18 @@ namespace Xamarin.Forms.Platform.Android
             return false;
         }
 
-        // The pages on screen: the top page and, through navigation, tabbed and flyout pages, the page it shows.
+        // The pages on screen: the top page and, through navigation, tabbed and flyout pages, the page it shows. The
+        // pages shown are taken after the Disappearing handlers have run, as one of them may navigate.
         void UpdateVisiblePages()
         {
-            var chain = new List<Page>();
-            for (var page = _modals.LastOrDefault() ?? _application?.MainPage; page != null;
-                page = page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage)
+            foreach (var page in _visible.Except(Chain()).Reverse().ToList())
             {
-                chain.Add(page);
-            }
-            var gone = _visible.Except(chain).Reverse().ToList();
-            var shown = chain.Except(_visible).ToList();
-            foreach (var page in gone)
-            {
+                _visible.Remove(page);
                 page.PropertyChanged -= OnVisiblePageChanged;
                 page.SendDisappearing();
             }
+            var chain = Chain();
+            var shown = chain.Except(_visible).ToList();
             _visible.Clear();
             _visible.AddRange(chain);
             foreach (var page in shown)
@@ -120,6 +116,17 @@ namespace Xamarin.Forms.Platform.Android
                 page.IsPlatformEnabled = true;
                 page.SendAppearing();
             }
+        }
+
+        List<Page> Chain()
+        {
+            var chain = new List<Page>();
+            for (var page = _modals.LastOrDefault() ?? _application?.MainPage; page != null;
+                page = page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage)
+            {
+                chain.Add(page);
+            }
+            return chain;
         }
 
         void OnVisiblePageChanged(object sender, PropertyChangedEventArgs e)
