@@ -120,6 +120,20 @@ namespace Warehouse.Tests
         }
 
         [Fact]
+        public void AnUnknownServerAndSslAgainstAPlainPortAreReportedAsOnAPhone()
+        {
+            using var s = new Session();
+            s.Start();
+            s.Do("tap Server Connection");
+            s.Do("tap Start");
+            s.Do("tap Next");
+            s.Do("scan " + s.SetupCode().Replace("localhost", "nohost.invalid"));
+            Assert.Contains(string.Format(WarehouseStrings.NameResolutionFailure, "nohost.invalid"), s.Do("tap Next"));
+            s.Do("scan " + s.SetupCode().Replace("\"Ssl\":false", "\"Ssl\":true"));
+            Assert.Contains("SSL handshake aborted", s.Do("tap Next"));
+        }
+
+        [Fact]
         public void TheWizardOpenedFromTheSettingsReturnsToTheSignInEachTime()
         {
             using var s = new Session();

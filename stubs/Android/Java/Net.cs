@@ -1,5 +1,7 @@
 // Stand-in for Mono.Android's Xamarin.Android.Net.AndroidClientHandler: the phone's HTTP stack, which reports a server
-// that refuses the connection as Java.Net.ConnectException ("Failed to connect to host:port").
+// that refuses the connection as Java.Net.ConnectException ("Failed to connect to host:port"), a host that no name server
+// knows as Java.Net.UnknownHostException and a TLS handshake that fails (e.g. against a plain-HTTP port) as
+// Javax.Net.Ssl.SSLHandshakeException, each with the phone's message.
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
@@ -10,6 +12,23 @@ namespace Java.Net
     public class ConnectException : System.Exception
     {
         public ConnectException(string message) : base(message)
+        {
+        }
+    }
+
+    public class UnknownHostException : System.Exception
+    {
+        public UnknownHostException(string message) : base(message)
+        {
+        }
+    }
+}
+
+namespace Javax.Net.Ssl
+{
+    public class SSLHandshakeException : System.Exception
+    {
+        public SSLHandshakeException(string message) : base(message)
         {
         }
     }
@@ -29,6 +48,14 @@ namespace Xamarin.Android.Net
             {
                 var uri = request.RequestUri;
                 throw new Java.Net.ConnectException($"Failed to connect to {uri.Host}:{uri.Port}");
+            }
+            catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.NameResolutionError)
+            {
+                throw new Java.Net.UnknownHostException($"Unable to resolve host \"{request.RequestUri.Host}\": No address associated with hostname");
+            }
+            catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.SecureConnectionError)
+            {
+                throw new Javax.Net.Ssl.SSLHandshakeException("SSL handshake aborted: Failure in SSL library, usually a protocol error");
             }
         }
     }
