@@ -29,6 +29,18 @@ namespace Warehouse.Tests
         }
 
         [Fact]
+        public void KeyboardScansKeepTheGs1GroupSeparator()
+        {
+            using var session = new Session();
+            session.SignIn();
+            session.Do("tap EAST");
+            session.Do("tap MAIN");
+            session.Do("tap Ad Hoc Movements");
+            session.Do("scan A-02");
+            Assert.Contains("|  3  | 1200 | LOT-B |", session.Do("scan 0102000000000053" + "10LOT-B" + "\u001d" + "3703"));
+        }
+
+        [Fact]
         public void BackClosesAnOpenPopupBeforeThePage()
         {
             using var session = new Session();

@@ -55,8 +55,9 @@ namespace Warehouse.Droid.Controls.BarcodeScanner
                 }
                 return;
             }
-            // 0 for keys that type nothing (Shift, Back, trigger keys...), negative for a dead accent key.
-            var ch = e.GetUnicodeChar(e.MetaState);
+            // 0 for keys that type nothing (Shift, Back, trigger keys...), negative for a dead accent key. The GS1
+            // group separator comes as Ctrl+], which types nothing either.
+            var ch = e.KeyCode == Keycode.RightBracket && (e.MetaState & MetaKeyStates.CtrlOn) != 0 ? GroupSeparator : e.GetUnicodeChar(e.MetaState);
             if (ch >= ' ' || ch == GroupSeparator)
             {
                 _buffer.Append((char)ch);
