@@ -130,7 +130,7 @@ namespace Warehouse.Tests
             s.Do("scan " + s.SetupCode().Replace("localhost", "nohost.invalid"));
             Assert.Contains(string.Format(WarehouseStrings.NameResolutionFailure, "nohost.invalid"), s.Do("tap Next"));
             s.Do("scan " + s.SetupCode().Replace("\"Ssl\":false", "\"Ssl\":true"));
-            Assert.Contains("SSL handshake aborted", s.Do("tap Next"));
+            Assert.Contains(WarehouseStrings.SecureChannelFailureOnprem, s.Do("tap Next"));
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android's Xamarin.Android.Net.AndroidClientHandler: the phone's HTTP stack, which reports a server
 // that refuses the connection as Java.Net.ConnectException ("Failed to connect to host:port"), a host that no name server
 // knows as Java.Net.UnknownHostException and a TLS handshake that fails (e.g. against a plain-HTTP port) as
-// Javax.Net.Ssl.SSLHandshakeException, each with the phone's message.
+// Javax.Net.Ssl.SSLHandshakeException inside a secure-channel WebException, each with the phone's message.
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
@@ -55,7 +55,9 @@ namespace Xamarin.Android.Net
             }
             catch (HttpRequestException e) when (e.HttpRequestError == HttpRequestError.SecureConnectionError)
             {
-                throw new Javax.Net.Ssl.SSLHandshakeException("SSL handshake aborted: Failure in SSL library, usually a protocol error");
+                // Wrapped, as the request error of a failed secure channel: the app reads its WebException's status.
+                var ssl = new Javax.Net.Ssl.SSLHandshakeException("SSL handshake aborted: Failure in SSL library, usually a protocol error");
+                throw new HttpRequestException(ssl.Message, new System.Net.WebException(ssl.Message, ssl, System.Net.WebExceptionStatus.SecureChannelFailure, null));
             }
         }
     }
