@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace Realms
 {
-    /// <summary>Keeps members through linking; nothing for the in-memory store to do.</summary>
+    /// <summary>Keeps members through linking; nothing for the store to do.</summary>
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public sealed class PreserveAttribute : Attribute
     {
@@ -43,7 +43,7 @@ namespace Realms
     [AttributeUsage(AttributeTargets.Property)]
     public class MapToAttribute : Attribute
     {
-        /// <summary>The stored name; the in-memory store keeps properties by their own names.</summary>
+        /// <summary>The stored name; the store and its file keep properties by their own names.</summary>
         public MapToAttribute(string mapping)
         {
         }

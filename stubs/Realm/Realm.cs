@@ -1,4 +1,6 @@
-// Stand-in for the Realm .NET package: an in-memory object store, one per RealmConfiguration.DatabasePath.
+// Stand-in for the Realm .NET package: an object store, one per RealmConfiguration.DatabasePath, kept in memory and
+// written to that file (JSON, in the phone's data folder) when a write ends; a class's objects are read back from it
+// when the class is first asked for.
 //
 // How it stands in (there is no weaver, so an object keeps its values in its own fields):
 // - An added object is itself the stored ("managed") object: queries and Find return that very instance,
@@ -18,9 +20,12 @@
 // - Removed objects are IsValid = false and IsManaged = false; objects never added are valid and unmanaged.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Realms
 {
@@ -28,15 +33,15 @@ namespace Realms
     {
         public ulong SchemaVersion { get; set; }
 
-        /// <summary>Names the store; configurations with the same path share one.</summary>
-        public string DatabasePath { get; } = "default.realm";
+        /// <summary>The store's file in the phone's data folder; configurations with the same path share one store.</summary>
+        public string DatabasePath { get; } = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "default.realm");
     }
 
     public class RealmConfiguration : RealmConfigurationBase
     {
         public delegate void MigrationCallbackDelegate(Migration migration, ulong oldSchemaVersion);
 
-        /// <summary>Called when a store is opened with a SchemaVersion above the one it was last opened with.</summary>
+        /// <summary>Called when a store is opened with a SchemaVersion above the one its file was written with.</summary>
         public MigrationCallbackDelegate MigrationCallback { get; set; }
     }
 
@@ -93,7 +98,7 @@ namespace Realms
             {
                 if (!Stores.TryGetValue(config.DatabasePath, out store))
                 {
-                    Stores[config.DatabasePath] = store = new Store();
+                    Stores[config.DatabasePath] = store = new Store(config.DatabasePath);
                 }
                 old = store.Version;
                 if (old == null || config.SchemaVersion > old)
@@ -109,7 +114,7 @@ namespace Realms
             return realm;
         }
 
-        /// <summary>Empties the store of that path; the next GetInstance opens it as new.</summary>
+        /// <summary>Empties the store of that path and deletes its file; the next GetInstance opens it as new.</summary>
         public static void DeleteRealm(RealmConfigurationBase configuration)
         {
             Store store;
@@ -118,6 +123,7 @@ namespace Realms
                 Stores.TryGetValue(configuration.DatabasePath, out store);
             }
             store?.Clear();
+            File.Delete(configuration.DatabasePath);
         }
 
         public IQueryable<T> All<T>() where T : RealmObject => new Query<T>(new QueryProvider<T>(_store), null);
@@ -203,9 +209,24 @@ namespace Realms
         private List<(RealmObjectBase Obj, object[] Before)> _watch;
         private HashSet<RealmObjectBase> _watched;
         private int _depth;
+        private readonly string _path;
+
+        /// <summary>The file's objects by class name, until their class is first asked for.</summary>
+        private readonly Dictionary<string, JArray> _saved = new Dictionary<string, JArray>();
 
         /// <summary>The SchemaVersion the store was last opened with; null while new.</summary>
         internal ulong? Version;
+
+        internal Store(string path)
+        {
+            _path = path;
+            if (File.Exists(path))
+            {
+                var file = JsonConvert.DeserializeObject<StoreFile>(File.ReadAllText(path), StoreFile.Settings);
+                Version = file.SchemaVersion;
+                _saved = file.Objects;
+            }
+        }
 
         private List<RealmObjectBase> Objects(Type type)
         {
@@ -213,6 +234,13 @@ namespace Realms
             {
                 _objects[type] = list = new List<RealmObjectBase>();
                 _byKey[type] = new Dictionary<object, RealmObjectBase>();
+                if (_saved.Remove(type.Name, out var saved))
+                {
+                    foreach (JObject values in saved)
+                    {
+                        Add(Schema.Of(type).Load(type, values), false);
+                    }
+                }
             }
             return list;
         }
@@ -334,6 +362,7 @@ namespace Realms
             {
                 all = _objects.Values.SelectMany(list => list).ToList();
                 Version = null;
+                _saved.Clear();
             }
             Remove(all);
             lock (this)
@@ -368,6 +397,18 @@ namespace Realms
                     instances.ForEach(Watch);
                 }
             }
+        }
+
+        /// <summary>Writes the file: the objects read so far and those of the classes not yet asked for.</summary>
+        private void Save()
+        {
+            var objects = new Dictionary<string, JArray>(_saved);
+            foreach (var pair in _objects)
+            {
+                objects[pair.Key.Name] = JArray.FromObject(pair.Value.Select(Schema.Of(pair.Key).Capture));
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(_path));
+            File.WriteAllText(_path, JsonConvert.SerializeObject(new StoreFile { SchemaVersion = Version, Objects = objects }, Formatting.Indented));
         }
 
         private void Watch(RealmObjectBase obj)
@@ -406,6 +447,7 @@ namespace Realms
                         }
                     }
                 }
+                Save();
             }
             foreach (var (obj, before) in watch.Where(w => w.Obj.IsValid && w.Obj.HasListeners))
             {
@@ -420,6 +462,17 @@ namespace Realms
                 }
             }
         }
+    }
+
+    /// <summary>What the store's file holds: the schema version it was written with and the objects' stored values by class name.</summary>
+    internal sealed class StoreFile
+    {
+        /// <summary>Strings stay strings and decimals exact until read as their property's type.</summary>
+        internal static readonly JsonSerializerSettings Settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal };
+
+        public ulong? SchemaVersion;
+
+        public Dictionary<string, JArray> Objects;
     }
 
     /// <summary>A query over one model type; each execution runs over a fresh snapshot of the store.</summary>

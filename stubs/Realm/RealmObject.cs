@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 
 namespace Realms
 {
@@ -155,6 +156,7 @@ namespace Realms
                 .Where(s => s.Field != null).ToList();
             Lists = stored.Where(s => IsList(s.Field.FieldType)).Select(s => s.Field).ToArray();
             NewLists = stored.Where(s => IsList(s.Field.FieldType) && !s.Prop.CanWrite).Select(s => s.Field).ToArray();
+            Stored = stored.Select(s => s.Prop).ToArray();
             if (stored.Count > 0)
             {
                 stored.RemoveAll(s => IsList(s.Field.FieldType));
@@ -163,7 +165,7 @@ namespace Realms
             }
             else
             {
-                Woven = props.Where(p => p.CanRead && (p.CanWrite || IsList(p.PropertyType))).ToArray();
+                Woven = Stored = props.Where(p => p.CanRead && (p.CanWrite || IsList(p.PropertyType))).ToArray();
                 Names = Woven.Where(p => !IsList(p.PropertyType)).Select(p => p.Name).ToArray();
             }
         }
@@ -182,6 +184,9 @@ namespace Realms
 
         /// <summary>Properties copied into the row on Add for woven models; null otherwise.</summary>
         internal PropertyInfo[] Woven { get; }
+
+        /// <summary>The properties the store's file keeps, lists included.</summary>
+        internal PropertyInfo[] Stored { get; }
 
         /// <summary>Names the woven accessors have used: the stored ones.</summary>
         internal ConcurrentDictionary<string, bool> Accessed { get; } = new ConcurrentDictionary<string, bool>();
@@ -203,8 +208,27 @@ namespace Realms
             }
         }
 
-        /// <summary>Reads a woven model's properties while it is still unmanaged.</summary>
-        internal Dictionary<string, object> Capture(RealmObjectBase obj) => Woven.ToDictionary(p => p.Name, p => p.GetValue(obj));
+        /// <summary>Reads the stored properties: a woven model's while it is still unmanaged, any stored object's for the store's file.</summary>
+        internal Dictionary<string, object> Capture(RealmObjectBase obj) => Stored.ToDictionary(p => p.Name, p => p.GetValue(obj));
+
+        /// <summary>A new unmanaged object with the values the store's file kept; lists are filled in place.</summary>
+        internal RealmObjectBase Load(Type type, JObject values)
+        {
+            var obj = (RealmObjectBase)Activator.CreateInstance(type);
+            foreach (var prop in Stored.Where(p => values.ContainsKey(p.Name)))
+            {
+                var value = values[prop.Name].ToObject(prop.PropertyType);
+                if (IsList(prop.PropertyType))
+                {
+                    Refill((IList)prop.GetValue(obj), (IList)value);
+                }
+                else
+                {
+                    prop.SetValue(obj, value);
+                }
+            }
+            return obj;
+        }
 
         /// <summary>Gives the stored instance the values of the one added over it; lists keep their identity.</summary>
         internal void CopyInto(RealmObjectBase from, RealmObjectBase to, Dictionary<string, object> captured)
