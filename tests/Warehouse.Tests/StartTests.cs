@@ -1,3 +1,8 @@
+using System;
+using System.IO;
+using Realms;
+using Warehouse.Models;
+using Warehouse.Models.DocumentLines;
 using Xunit;
 
 namespace Warehouse.Tests
@@ -12,6 +17,42 @@ namespace Warehouse.Tests
             var screen = session.Start();
             Assert.Contains("== Sign in ==", screen);
             Assert.Contains("[Server Connection]", screen);
+        }
+
+        [Fact]
+        public void UnsentScansAndTheCompanyAreKeptOverARestart()
+        {
+            using var s = DocumentTests.Open("Receipts", "RE0001");
+            s.Do("scan RECEIVE");
+            s.Do("scan 2000000000015");
+            s.Do("scan 2000000000015");
+            s.Do("quit");
+
+            Assert.Contains("Company\n[Demo Warehouse Ltd]", s.Start());
+            s.Do("tap Sign in");
+            s.Until("Receipts");
+            s.Do("tap Receipts");
+            Assert.Matches(@"2 / 5 +\| 1000", s.Do("scan RE0001"));
+        }
+
+        [Fact]
+        public void AStoreWrittenWithSchema191HasItsLinesResetWhenOpened()
+        {
+            var data = Environment.GetEnvironmentVariable("WAREHOUSE_DEVICE_DATA");
+            var old = Directory.CreateDirectory(Path.Combine(data, "schema-191")).FullName;
+            File.WriteAllText(Path.Combine(old, "default.realm"),
+                "{\"SchemaVersion\": 191, \"Objects\": {\"PickLine\": [{\"Id\": \"P1\", \"QtyOutstanding\": 4.0, \"MaxQuantity\": 9.0, \"IntDocType\": 0}]}}");
+            Environment.SetEnvironmentVariable("WAREHOUSE_DEVICE_DATA", old);
+            try
+            {
+                var line = Realm.GetInstance(App.RealmConfig).Find<PickLine>("P1");
+                Assert.Equal(4, line.MaxQuantity);
+                Assert.Equal(WarehouseDocType.Pick, line.DocType);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WAREHOUSE_DEVICE_DATA", data);
+            }
         }
 
         [Fact]
