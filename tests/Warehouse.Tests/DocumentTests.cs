@@ -194,6 +194,24 @@ namespace Warehouse.Tests
             Assert.Matches(@"0 / 1 +\| 1000", Register(s, "TR2001"));
         }
 
+        [Fact]
+        public void ShowPendingQuantityShowsWhatIsLeftOnTheLines()
+        {
+            using var s = new Session();
+            s.SignIn("clerk", "clerk");
+            s.Do("tap GoToSettingsCommand");
+            s.Do("tap Show pending quantity");
+            s.Do("back");
+            s.Until("Receipts");
+            s.Do("tap Receipts");
+            s.Do("scan RE0001");
+            s.Do("tap Lock");
+            s.Do("yes");
+            s.Do("scan RECEIVE");
+            s.Do("scan CHAIR-BLACK");
+            Assert.Matches(@" 3 / 5 +\| 1000", s.Do("scan CHAIR-BLACK"));
+        }
+
         // Signs in as the clerk, opens the list, opens the document by scanning its number there and locks it.
         internal static Session Open(string list, string no)
         {

@@ -60,8 +60,10 @@ namespace Warehouse.Controls
 
             // " 1,234.5 / 10 " for Quantity 1234.5, Outstanding 10; a null Outstanding drops the
             // second argument. Separators follow the current culture; a sixth decimal rounds.
+            // With "Show pending quantity" on, the first figure is what is still pending.
             var quantityFormat = Outstanding.HasValue ? " {0:#,##0.#####} / {1:#,##0.#####} " : " {0:#,##0.#####} ";
-            Text = string.Format(quantityFormat, Quantity, Outstanding);
+            var quantity = Outstanding.HasValue && AppSettings.ShowPendingQuantity ? Outstanding.Value - Quantity : Quantity;
+            Text = string.Format(quantityFormat, quantity, Outstanding);
         }
     }
 }
