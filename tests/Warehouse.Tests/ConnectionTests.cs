@@ -82,13 +82,7 @@ namespace Warehouse.Tests
         public void OnlineSignsInWithMicrosoft365AndListsTheEnvironments()
         {
             using var s = new Session();
-            // The phone is provisioned with the cloud address pointing at this machine.
-            File.WriteAllText(Path.Combine(s.DataDir, "preferences.json"), $"{{\"CloudServerAddress\":\"http://localhost:{s.Server.ODataPort}/\"}}");
-            s.Start();
-            s.Do("tap Server Connection");
-            s.Do("tap Start");
-            s.Do("tap Business Central Online");
-            s.Do("tap Next");
+            OpenOnlineSignIn(s);
             Assert.Contains("user@warehouse.test", s.Do("tap Sign in"));
             var environments = s.Do("tap Next");
             Assert.Contains("Production", environments);
@@ -107,16 +101,23 @@ namespace Warehouse.Tests
         public void OnlineShowsARefusedAccountOrAnUnreachableServerOnTheSignInStep()
         {
             using var s = new Session(("WAREHOUSE_M365_USER", "nobody@warehouse.test"));
+            OpenOnlineSignIn(s);
+            s.Do("tap Sign in");
+            Assert.Contains(WarehouseStrings.Unauthorized, s.Do("tap Next"));
+            s.Server.Stop();
+            Assert.DoesNotContain("crash:", s.Do("tap Next"));
+        }
+
+        // Provisions the phone with the cloud address pointing at this machine and goes through the wizard to the
+        // Online choice's sign-in step.
+        private static void OpenOnlineSignIn(Session s)
+        {
             File.WriteAllText(Path.Combine(s.DataDir, "preferences.json"), $"{{\"CloudServerAddress\":\"http://localhost:{s.Server.ODataPort}/\"}}");
             s.Start();
             s.Do("tap Server Connection");
             s.Do("tap Start");
             s.Do("tap Business Central Online");
             s.Do("tap Next");
-            s.Do("tap Sign in");
-            Assert.Contains(WarehouseStrings.Unauthorized, s.Do("tap Next"));
-            s.Server.Stop();
-            Assert.DoesNotContain("crash:", s.Do("tap Next"));
         }
 
         [Fact]

@@ -202,11 +202,7 @@ namespace Warehouse.Tests
             s.Do("tap GoToSettingsCommand");
             s.Do("tap Show pending quantity");
             s.Do("back");
-            s.Until("Receipts");
-            s.Do("tap Receipts");
-            s.Do("scan RE0001");
-            s.Do("tap Lock");
-            s.Do("yes");
+            OpenAndLock(s, "Receipts", "RE0001");
             s.Do("scan RECEIVE");
             s.Do("scan CHAIR-BLACK");
             Assert.Matches(@" 3 / 5 +\| 1000", s.Do("scan CHAIR-BLACK"));
@@ -217,12 +213,18 @@ namespace Warehouse.Tests
         {
             var s = new Session();
             s.SignIn("clerk", "clerk");
+            OpenAndLock(s, list, no);
+            return s;
+        }
+
+        // From Home: opens the list, opens the document by scanning its number there and locks it.
+        private static void OpenAndLock(Session s, string list, string no)
+        {
             s.Until(list);
             s.Do("tap " + list);
             Assert.Contains($"== {no} ==", s.Do("scan " + no));
             s.Do("tap Lock");
             Assert.Contains("[Send]", s.Do("yes"));
-            return s;
         }
 
         // Send and register: the document is posted and closes; scanning its number in the list opens the next download.
