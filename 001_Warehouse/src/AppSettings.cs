@@ -436,8 +436,8 @@ namespace Warehouse
         }
         public static bool ActivitiesSupportBaseUnitOfMeasure
         {
-            get { return Preferences.Get("V5FeaturesEnabled", false); }
-            set { Preferences.Set("V5FeaturesEnabled", value); }
+            get { return Preferences.Get("ActivitiesSupportBaseUnitOfMeasure", false); }
+            set { Preferences.Set("ActivitiesSupportBaseUnitOfMeasure", value); }
         }
         public static bool TrackingSetupAvailable
         {
@@ -513,7 +513,7 @@ namespace Warehouse
             {
                 stored.RemoteServerType = RemoteServerTypeId.OnPremise;
             }
-            stored.Password = GetPassword().Result;
+            stored.Password = Task.Run(() => GetPassword()).Result;
             return stored;
         }
 
