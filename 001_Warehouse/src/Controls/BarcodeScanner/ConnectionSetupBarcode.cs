@@ -34,7 +34,7 @@ namespace Warehouse.Controls.BarcodeScanner
 			settings.Password = Password;
 			// Maps an upper-case "NAV" prefix to the enum's "Nav" spelling, e.g. "NAV2018" becomes
 			// "Nav2018"; on a failed parse the previous setting stays.
-			if (Enum.TryParse(NavVersion.Replace("NAV", "Nav"), out NavVersionId navVersion))
+			if (NavVersion != null && Enum.TryParse(NavVersion.Replace("NAV", "Nav"), out NavVersionId navVersion))
 				settings.NavVersion = navVersion;
 
 			// Must run after the plain assignments so that these fixed values win over the Soap,
