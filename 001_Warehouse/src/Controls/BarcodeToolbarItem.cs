@@ -860,7 +860,7 @@ namespace Warehouse.Controls
             var rawText = (result?.Text).Replace("\n", "");
             var barcode = new Barcode(rawText);
             if (MultiScanEnabled) {
-                StackBarcode(barcode);
+                Device.BeginInvokeOnMainThread(() => StackBarcode(barcode));
             } else {
                 // Scanning stops first so that no second result arrives while the page is closing.
                 // Navigation and popup work are posted to the main thread.
