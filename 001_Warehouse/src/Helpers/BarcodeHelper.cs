@@ -392,7 +392,7 @@ namespace Warehouse.Helpers
 			}
 
 			// If the barcode doesn't have an item no, but does have encoded data, append the previous barcode, but keep the current encoded data
-			if (barcode.MissingItemNo && previousBarcode.IncludesEncodedData)
+			if (barcode.MissingItemNo && barcode.IncludesEncodedData)
 			{
 				ApplyPreviousBarcode(barcode, previousBarcode);
 				item = previousItem;
