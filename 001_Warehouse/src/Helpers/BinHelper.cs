@@ -89,9 +89,9 @@ namespace Warehouse.Helpers
 			// True when the item's total quantity in the bin, across all tracking numbers, is
 			// above zero.
 			var negativeInventory = itemBinContentsEmpty.Sum(bc => bc.Quantity) > 0;
-			var stockAvailableInBin = itemBinContentsEmpty.Where(bc => bc.LotNo == lotNo
-													   && bc.SerialNo == serialNo
-													   && bc.VariantCode == variantCode)
+			var stockAvailableInBin = itemBinContentsEmpty.Where(bc => bc.LotNo == (lotNo ?? "")
+													   && bc.SerialNo == (serialNo ?? "")
+													   && bc.VariantCode == (variantCode ?? ""))
 												.Sum(bc => bc.Quantity * bc.QuantityPerUnitOfMeasure);
 			// True when the item has stock in the bin but none under the given variant, lot and
 			// serial combination.
