@@ -156,16 +156,17 @@ namespace Warehouse.Helpers
             // the parent it was copied from. The search covers every location, because only No,
             // item, action and serial are compared.
             var otherLine = _realm.All<LN>()
-                .FirstOrDefault(ln =>
+                .Where(ln =>
                     ln.No == line.No
                     && ln.Id != line.Id
                     && ln.Id != line.ParentLineId
                     && ln.ItemNo == line.ItemNo
                     && ln.ActionType == line.ActionType
-                    && ln.SerialNo == line.SerialNo);
+                    && ln.SerialNo == line.SerialNo)
+                .ToList()
+                .FirstOrDefault(ln => ln.SelectedQuantity > 0);
 
-            // Only the first match is checked, so a match with zero selected quantity gives false
-            // even if another match has quantity.
+            // Every match is checked, so the serial counts as used when any match has quantity.
             return otherLine != null && otherLine.SelectedQuantity > 0;
         }
 
