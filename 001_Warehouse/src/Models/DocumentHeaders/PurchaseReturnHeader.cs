@@ -116,7 +116,7 @@ namespace Warehouse.Models.DocumentHeaders
 
                 // Storing null or an empty string brings back the VendorName fallback.
                 Description_ = value;
-                OnPropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Description));
             }
         }
 
