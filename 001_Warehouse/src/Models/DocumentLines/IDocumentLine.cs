@@ -115,10 +115,10 @@ namespace Warehouse.Models.DocumentLines
         void UpdateQuestionnaireStatus(bool onlyIfUnknown = false);
         
         /// <summary>
-        /// The comparison is strict, so exactly one unit of headroom gives false. With MaxQuantity
-        /// 10 and SelectedQuantity 9, 1 &gt; 1 is false; at 8.5 the headroom is 1.5, so it is true.
+        /// The comparison is inclusive, so exactly one unit of headroom gives true. With MaxQuantity
+        /// 10 and SelectedQuantity 9, 1 &gt;= 1 is true; at 9.5 the headroom is 0.5, so it is false.
         /// </summary>
-        bool CanAddExtraUnit => (MaxQuantity - SelectedQuantity) > Decimal.One;
+        bool CanAddExtraUnit => (MaxQuantity - SelectedQuantity) >= Decimal.One;
         
         /// <summary>
         /// Reads colours from Application.Current resources, so it needs a running app and all
