@@ -25,19 +25,19 @@ namespace Warehouse.Models
                     switch (DocType)
                     {
                         case WarehouseDocType.Receipt:
-                            _assignedUserId = realm.Find<ReceiptHeader>(DocNumber).AssignedUserId;
+                            _assignedUserId = realm.Find<ReceiptHeader>(DocNumber)?.AssignedUserId;
                             break;
                         case WarehouseDocType.Shipment:
-                            _assignedUserId = realm.Find<ShipmentHeader>(DocNumber).AssignedUserId;
+                            _assignedUserId = realm.Find<ShipmentHeader>(DocNumber)?.AssignedUserId;
                             break;
                         case WarehouseDocType.PutAway:
-                            _assignedUserId = realm.Find<PutAwayHeader>(DocNumber).AssignedUserId;
+                            _assignedUserId = realm.Find<PutAwayHeader>(DocNumber)?.AssignedUserId;
                             break;
                         case WarehouseDocType.Pick:
-                            _assignedUserId = realm.Find<PickHeader>(DocNumber).AssignedUserId;
+                            _assignedUserId = realm.Find<PickHeader>(DocNumber)?.AssignedUserId;
                             break;
                         case WarehouseDocType.Movement:
-                            _assignedUserId = realm.Find<MovementHeader>(DocNumber).AssignedUserId;
+                            _assignedUserId = realm.Find<MovementHeader>(DocNumber)?.AssignedUserId;
                             break;
                         default:
                             break;
