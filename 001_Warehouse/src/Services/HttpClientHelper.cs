@@ -139,13 +139,19 @@ namespace Warehouse.Services {
 		{
 			var httpClient = GetSoapHttpClient (action);
 
+			// The body is kept so that a retry can send it in a fresh content object.
+			var body = await httpContent.ReadAsByteArrayAsync ();
+			var contentType = httpContent.Headers.ContentType;
+
 			var response = await httpClient.PostAsync (requestUri, httpContent);
 
 			if (response.StatusCode == HttpStatusCode.Unauthorized && ConnectionSettings.RemoteServerType == RemoteServerTypeId.Online) {
 				if (await TryRenewAADTokenAsync ()) {
 					// The client is fetched again because token renewal changed the token, which
 					// makes the cached client get replaced.
-					response = await GetSoapHttpClient (action).PostAsync (requestUri, httpContent);
+					var retryContent = new ByteArrayContent (body);
+					retryContent.Headers.ContentType = contentType;
+					response = await GetSoapHttpClient (action).PostAsync (requestUri, retryContent);
 				}
 			}
 
