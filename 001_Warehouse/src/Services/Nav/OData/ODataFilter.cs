@@ -35,8 +35,11 @@ namespace Warehouse.Services.Nav.OData
                     case decimal decimalVal:
                         strValue = decimalVal.ToString(CultureInfo.InvariantCulture);
                         break;
+                    case bool boolVal:
+                        strValue = boolVal ? "true" : "false";
+                        break;
                     default:
-                        // Any other type, bool and dates included, is quoted using its
+                        // Any other type, dates included, is quoted using its
                         // current-culture ToString. A null Value gives "''".
                         strValue = string.Format("'{0}'", Value);
                         break;
