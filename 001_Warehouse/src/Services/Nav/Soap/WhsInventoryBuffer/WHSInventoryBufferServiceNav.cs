@@ -8,14 +8,14 @@ namespace Warehouse.Services.Nav.Soap.WhsInventoryBuffer {
     #region CreateBody
 
     /// <summary>
-    /// The Create request uses the mixed-case namespace WHSInventoryBuffer, while every other
-    /// element here uses the lower-case form. Namespace matching is case-sensitive, so the two are
+    /// The Create request uses the lower-case namespace whsinventorybuffer, like every other
+    /// element here. Namespace matching is case-sensitive, so a mixed-case form is
     /// not interchangeable.
     /// </summary>
     public class Create_RequestBody {
         [XmlElement(
             "Create",
-            Namespace = "urn:microsoft-dynamics-schemas/page/WHSInventoryBuffer"
+            Namespace = "urn:microsoft-dynamics-schemas/page/whsinventorybuffer"
         )]
         public Create_Request Params { get; set; }
 
