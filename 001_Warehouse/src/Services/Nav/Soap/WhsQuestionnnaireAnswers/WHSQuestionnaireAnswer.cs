@@ -88,7 +88,7 @@ namespace Warehouse.Services.Nav.Soap.WhsQuestionnnaireAnswers
 
             // When no date is given, DateValue keeps MinValue.
             if (answer.DateValue != null)
-                DateValue = answer.DateValue.Value.UtcDateTime;
+                DateValue = answer.DateValue.Value.LocalDateTime.Date;
 
             // The local time of day is put on today's date; only the time part is serialized.
             if (answer.TimeValue != null)
