@@ -933,7 +933,7 @@ namespace Warehouse.ViewModels.AdHocMovements
                 SelectedLicensePlate = null;
                 // The line is looked up again in Movements so the selection refers to the instance
                 // shown in the list. This is null if the current filter hides that line.
-                SelectedLine = Movements.FirstOrDefault(ln => ln.Id == line.Id);
+                SelectedLine = line == null ? null : Movements.FirstOrDefault(ln => ln.Id == line.Id);
             }
             else
             {
@@ -1462,6 +1462,8 @@ namespace Warehouse.ViewModels.AdHocMovements
             if (query.Where(mov => mov.Completed == false).ToList().Count() != 0)
             {
                 SelectedFilter = FilterType.Pending;
+                if (SelectedAction == QuantityPanelActionType.Place)
+                    await RefreshList();
                 SelectedAction = QuantityPanelActionType.Place;
                 AlertHelper.ShowError(WarehouseStrings.TakenAndPlacedQuantitiesMustBeEqual);
                 return;
@@ -1716,12 +1718,13 @@ namespace Warehouse.ViewModels.AdHocMovements
 
                 foreach (var line in lines)
                 {
-                    var lineWithSameProps = GetOtherLinesWithSameOrigin(line, tmpRealm).FirstOrDefault();
+                    var lineWithSameProps = GetOtherLinesWithSameOrigin(line, tmpRealm).Where(mov => mov.QtyPlaced > 0).FirstOrDefault();
                     if (lineWithSameProps != null)
                     {
                         // Combine quantity and mark as completed
                         lineWithSameProps.QtyTaken += line.QtyTaken;
                         lineWithSameProps.Completed = lineWithSameProps.QtyTaken == lineWithSameProps.QtyPlaced;
+                        lineWithSameProps.Modified = true;
                     }
                 }
 
