@@ -115,13 +115,18 @@ namespace Warehouse.ViewModels
             }
         }
 
-        public void ManualRefresh()
+        public async void ManualRefresh()
         {
             IsRefreshing = true;
-            // Not awaited, so IsRefreshing goes back to false as soon as the update task has
-            // started, not when it completes.
-            UpdateNumbers(true);
-            IsRefreshing = false;
+            // Awaited, so IsRefreshing goes back to false only when the update task completes.
+            try
+            {
+                await UpdateNumbers(true);
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
 
         private List<BoxInfo> _boxes;
