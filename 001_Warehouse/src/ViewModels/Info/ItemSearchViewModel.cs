@@ -137,7 +137,7 @@ namespace Warehouse.ViewModels.Info
 
             try
             {
-                var itemsFromOdata = await _services.SearchItems(SearchNo, SearchDescription);
+                var itemsFromOdata = await _services.SearchItems(searchNo ? SearchNo : null, searchDescription ? SearchDescription : null);
                 var allItems = itemsFromOdata.ToList();
                 // allItems keeps the full result so the message can report the total count even
                 // though only 250 are shown.
