@@ -277,6 +277,8 @@ namespace Warehouse.ViewModels.LicensePlates
             // Reset outside the try so a failed download never leaves the flag set and blocks
             // later refreshes.
             DownloadActive = false;
+            if (IsRefreshing)
+                HideLoadingListIndicator();
         }
 
         public async Task ReturnSelectedLicensePlate()
