@@ -133,8 +133,8 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 			ErrorMessage = null;
 			try
 			{
-				// Navigation is blocked only while the request runs; if it throws, it is not
-				// re-enabled here.
+				// Navigation is blocked only while the request runs; if it throws, it is
+				// re-enabled in the catch below.
 				PageNavigationEnabled = false;
 				var instancesResponse = await GetAvailableBcOnlineInstances();
 				PageNavigationEnabled = true;
@@ -144,6 +144,11 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 				{
 					await this.GoToPage<ServerInstanceViewModel>(instancesResponse.Value);
 				}
+			}
+			catch (Exception exception)
+			{
+				PageNavigationEnabled = true;
+				ErrorMessage = exception.Message;
 			}
 			finally
 			{
