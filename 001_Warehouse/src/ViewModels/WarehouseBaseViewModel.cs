@@ -279,13 +279,21 @@ namespace Warehouse.ViewModels
 
             // If the download fails, navigation is turned back on here, because no page will
             // appear to do it.
-            if (!await header.DownloadDataFromServer(false))
+            try
+            {
+                if (!await header.DownloadDataFromServer(false))
+                {
+                    PageNavigationEnabled = true;
+                    return;
+                }
+
+                await CoreMethods.PushPageModel<V>(header);
+            }
+            catch
             {
                 PageNavigationEnabled = true;
-                return;
+                throw;
             }
-
-            await CoreMethods.PushPageModel<V>(header);
         }
 
         /// <summary>
