@@ -252,7 +252,7 @@ namespace Warehouse.Models.DocumentHeaders
                 Description_ = value;
 
                 // Goes through the override below before the base class raises the event.
-                OnPropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Description));
             }
         }
 

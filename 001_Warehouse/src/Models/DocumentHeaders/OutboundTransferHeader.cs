@@ -148,7 +148,7 @@ namespace Warehouse.Models.DocumentHeaders
                 // current TransferToName is ignored and nothing is stored.
                 if (String.Equals(Description, value, StringComparison.Ordinal)) return;
                 Description_ = value;
-                OnPropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Description));
             }
         }
         #endregion

@@ -510,7 +510,7 @@ namespace Warehouse.Models.DocumentHeaders
                     return;
 
                 Description_ = value;
-                OnPropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Description));
             }
         }
 

@@ -98,7 +98,7 @@ namespace Warehouse.Models.DocumentHeaders
                 if (string.Equals(Description, value, StringComparison.Ordinal))
                     return;
                 Description_ = value;
-                OnPropertyChanged(nameof(Description));
+                RaisePropertyChanged(nameof(Description));
             }
         }
 
