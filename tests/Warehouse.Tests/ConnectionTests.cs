@@ -128,7 +128,8 @@ namespace Warehouse.Tests
             s.Do("tap Server Connection");
             s.Do("tap Start");
             s.Do("tap Next");
-            s.Do("scan " + s.SetupCode().Replace("localhost", "nohost.invalid"));
+            // A code without a version keeps the one chosen on the page.
+            Assert.Contains("<Server: \"nohost.invalid\">", s.Do("scan " + s.SetupCode().Replace("localhost", "nohost.invalid").Replace(",\"NavVersion\":\"BC\"", "")));
             Assert.Contains(string.Format(WarehouseStrings.NameResolutionFailure, "nohost.invalid"), s.Do("tap Next"));
             s.Do("scan " + s.SetupCode().Replace("\"Ssl\":false", "\"Ssl\":true"));
             Assert.Contains(WarehouseStrings.SecureChannelFailureOnprem, s.Do("tap Next"));

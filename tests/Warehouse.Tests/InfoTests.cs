@@ -38,7 +38,7 @@ namespace Warehouse.Tests
             var byNo = s.Do("type SearchNo 100");
             Assert.Contains("1000 | Office Chair", byNo);
             Assert.Contains("1100 | Printer Paper", byNo);
-            s.Do("type SearchNo");
+            s.Do("type SearchNo 9");    // too short to search by
             var byDescription = s.Do("type SearchDescription paint");
             Assert.Contains("1200 | Wall Paint White", byDescription);
             Assert.DoesNotContain("1000 |", byDescription);
