@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Warehouse.Tests
 {
-    /// <summary>The XAML converters of 001_Warehouse/src/Converters, one row per branch.</summary>
+    /// <summary>The XAML converters of Warehouse/src/Converters, one row per branch.</summary>
     public class ConverterTests
     {
         private static object Convert(IValueConverter converter, object value, object parameter = null) =>
