@@ -64,9 +64,7 @@ namespace Warehouse.Helpers
 				var authenticator = DependencyService.Get<IADALAuthenticator>();
 
 				var context = new AuthenticationContext(_loginContext);
-				var authResult = await context.AcquireTokenAsync(_resource, _clientId, new Uri(_returnUrl), authenticator.GetPlatformParameters());
-
-				AuthResult = authResult;
+				AuthResult = await context.AcquireTokenAsync(_resource, _clientId, new Uri(_returnUrl), authenticator.GetPlatformParameters());
 				ResultCode = AuthenticationResultCode.Succesfull;
 			}
 			catch (AdalException e)

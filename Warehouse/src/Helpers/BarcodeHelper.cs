@@ -120,8 +120,7 @@ namespace Warehouse.Helpers
 			ApplyValues(barcode, itemBarcode);
 			// ApplyValues has set barcode.ItemNo from the item barcode, so the item is looked up
 			// by that number, not by the scanned value.
-			var item = _realm.Find<Item>(barcode.ItemNo) ?? await App.ServicesHelper.DownloadItem(barcode.ItemNo, true);
-			return item;
+			return _realm.Find<Item>(barcode.ItemNo) ?? await App.ServicesHelper.DownloadItem(barcode.ItemNo, true);
 		}
 
 		private static Item FindItemAndApplyValues(Barcode barcode)

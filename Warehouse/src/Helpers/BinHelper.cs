@@ -18,8 +18,7 @@ namespace Warehouse.Helpers
 		{
 			// Bins are keyed as "location:bin", e.g. location MAIN and bin A1 give "MAIN:A1".
 			var key = $"{locationCode}:{binCode}";
-			var bin = _realm.Find<Bin>(key);
-			return bin;
+			return _realm.Find<Bin>(key);
 		}
 
 		public IQueryable<BinContent> GetBinContentsQuery(Bin bin)

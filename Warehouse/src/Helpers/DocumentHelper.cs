@@ -662,8 +662,7 @@ namespace Warehouse.Helpers
             if (post && !CanDocumentBePosted(doc, out string errorMessage))
             {
                 if (showLoadingDialog) UserDialogs.Instance.HideLoading();
-                var task = UserDialogs.Instance.AlertAsync(errorMessage);
-                await task;
+                await UserDialogs.Instance.AlertAsync(errorMessage);
                 return false;
             }
 

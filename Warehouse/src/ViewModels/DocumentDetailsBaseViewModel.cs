@@ -1744,8 +1744,7 @@ namespace Warehouse.ViewModels
             if (barcodeHasTracking || !sublineToCreateHasProperties)
                 return null;
 
-            var result = parentLine != null ? CreateSubline(parentLine, barcode) : null;
-            return result;
+            return parentLine != null ? CreateSubline(parentLine, barcode) : null;
         }
 
         LN CreateSubline(LN parentLine, Barcode barcode = null)
@@ -2591,8 +2590,7 @@ namespace Warehouse.ViewModels
                 return 0;
             }
 
-            var maxQuantity = GetQuantityAvailableForLine(SelectedLine, SelectedBin, SelectedLicensePlate, outstanding, out thereIsStockForItem);
-            return maxQuantity;
+            return GetQuantityAvailableForLine(SelectedLine, SelectedBin, SelectedLicensePlate, outstanding, out thereIsStockForItem);
         }
 
         decimal GetQuantityAvailableForLine(LN line, Bin bin, LicensePlate licensePlate, decimal outstanding, out bool thereIsStockForItem)

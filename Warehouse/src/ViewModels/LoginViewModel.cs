@@ -449,9 +449,8 @@ namespace Warehouse.ViewModels
                 return;
 
             var names = Companies.Select(co => co.Name).ToArray();
-            var res = await CoreMethods.DisplayActionSheet(WarehouseStrings.Companies, WarehouseStrings.Cancel, null, names);
+            var selectedCompanyName = await CoreMethods.DisplayActionSheet(WarehouseStrings.Companies, WarehouseStrings.Cancel, null, names);
 
-            var selectedCompanyName = res;
             // Both null (sheet dismissed) and the Cancel button text leave the current selection
             // unchanged.
             if(selectedCompanyName != null && selectedCompanyName != WarehouseStrings.Cancel)

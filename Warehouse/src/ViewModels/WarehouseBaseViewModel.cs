@@ -81,8 +81,6 @@ namespace Warehouse.ViewModels
 
         public static int GetWidthForQuantityLabel(decimal? maxQuantity, bool includeOutstanding)
         {
-            int slashCharWidth = SlashCharacterWidth;
-
             // The width is counted in characters. A null maximum counts as 9999, so four
             // characters. For 12.5 it counts "12" plus "5", which gives 3.
             int numberWidth = StringLength(maxQuantity ?? 9999);
@@ -95,9 +93,9 @@ namespace Warehouse.ViewModels
             // With the outstanding part, two numbers share the label and the slash sits between
             // them. For 12.5 that is 3*14*2+14 = 98; without it, max(3,5)*14 = 70.
             if (includeOutstanding)
-                totalWidth = (numberWidth * slashCharWidth * 2) + SlashCharacterWidth;
+                totalWidth = (numberWidth * SlashCharacterWidth * 2) + SlashCharacterWidth;
             else
-                totalWidth = numberWidth * slashCharWidth;
+                totalWidth = numberWidth * SlashCharacterWidth;
 
             return totalWidth;
         }

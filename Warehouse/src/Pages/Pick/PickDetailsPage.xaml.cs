@@ -16,7 +16,7 @@ namespace Warehouse.Pages.Pick
         {
             InitializeComponent();
 
-            ((ContentPage)this).SetupIPhoneXBorders(false);
+            this.SetupIPhoneXBorders(false);
             this.SetupRightSideMenu<DocumentSideMenu>();
             QuantityPanel.PropertyChanged += OnQuantityPanelPropertyChanged;
         }
@@ -36,8 +36,7 @@ namespace Warehouse.Pages.Pick
         {
             if (evt.PropertyName == nameof(QuantityPanel.IsVisible))
             {
-                ContentPage page = this as ContentPage;
-                page.SetupIPhoneXBorders(false);
+                this.SetupIPhoneXBorders(false);
             }
         }
     }

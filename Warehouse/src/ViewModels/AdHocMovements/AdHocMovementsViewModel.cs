@@ -1636,9 +1636,9 @@ namespace Warehouse.ViewModels.AdHocMovements
             if (line.FromBinCode != binCode)
                 return 0;
 
-            decimal contentsInBin = (decimal)GetBinContentsFor(line, binCode, licensePlateId).Sum(bc => bc.Quantity);
+            decimal contentsInBin = GetBinContentsFor(line, binCode, licensePlateId).Sum(bc => bc.Quantity);
             var linesWithSameOrigin = GetOtherLinesWithSameOrigin(line).ToList();
-            decimal linesTaken = (decimal)linesWithSameOrigin.Sum(ln => ln.QtyTaken);
+            decimal linesTaken = linesWithSameOrigin.Sum(ln => ln.QtyTaken);
 
             return contentsInBin - linesTaken;
         }

@@ -655,14 +655,12 @@ namespace Warehouse.ViewModels.Inventory
         {
             get
             {
-                decimal width;
                 // QuantityExpected may be null and is then treated as 0. The second argument tells
                 // the width helper whether any expected quantity exists.
                 decimal max = InventoryLines.Max(rl => rl.QuantityExpected) ?? 0;
                 decimal maxv = InventoryLines.Max(rl => (decimal?)rl.QuantityVerified) ?? 0;
                 decimal actual = Math.Max(max, maxv);
-                width = (decimal)GetWidthForQuantityLabel(actual, max != 0);
-                return width;
+                return GetWidthForQuantityLabel(actual, max != 0);
             }
         }
 

@@ -172,7 +172,7 @@ namespace Warehouse.Services.Nav.OData
                     // Servers on the Nav2013 version return the verbose {"d":{"results":[...]}}
                     // shape, which is converted to the common response. That shape carries no next
                     // link, so paging there relies on NextUrl.
-                    ret = (int)ConnectionSettings.NavVersion == (int)NavVersionId.Nav2013 ? serializer.Deserialize<ODataListResponse70<T>>(jsonReader).AsODataListResponse() : serializer.Deserialize<ODataListResponse<T>>(jsonReader);
+                    ret = ConnectionSettings.NavVersion == NavVersionId.Nav2013 ? serializer.Deserialize<ODataListResponse70<T>>(jsonReader).AsODataListResponse() : serializer.Deserialize<ODataListResponse<T>>(jsonReader);
 
                     // The end of the download is logged only after deserialization succeeds.
                     ConnectionLog.EndDownload(url,ServiceName,requestId,webResponse);

@@ -178,8 +178,7 @@ namespace Warehouse.ViewModels.Settings.ConnectionWizard
 					using (var stream = new System.IO.StreamReader(await webResponse.Content.ReadAsStreamAsync()))
 					using (var reader = new JsonTextReader(stream))
 					{
-						var result = new JsonSerializer().Deserialize<BusinessCentralEnvironmentsResponse>(reader);
-						return result;
+						return new JsonSerializer().Deserialize<BusinessCentralEnvironmentsResponse>(reader);
 					}
 				}
 			}
