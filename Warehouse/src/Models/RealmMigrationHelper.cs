@@ -29,63 +29,63 @@ namespace Warehouse.Models
         {
             // Writes go through NewRealm, so every stored line of each kind is updated under the
             // new schema. MaxQuantity is reset to QtyOutstanding for all of them, whatever it held
-            // before. The numbers stored in IntDocType must stay in step with the WarehouseDocType
-            // members named beside them, or lines will read back as the wrong type. A line kind
+            // before. IntDocType stores the number of each kind's WarehouseDocType member, so lines
+            // read back as their own type. A line kind
             // added later needs its own loop here.
             foreach (InboundTransferLine line in migration.NewRealm.All<InboundTransferLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 10; // InboundTransfer;
+                line.IntDocType = (int)WarehouseDocType.InboundTransfer;
             }
             foreach (MovementLine line in migration.NewRealm.All<MovementLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 4; // Movement;
+                line.IntDocType = (int)WarehouseDocType.Movement;
             }
             foreach (OutboundTransferLine line in migration.NewRealm.All<OutboundTransferLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 9; // OutboundTransfer;
+                line.IntDocType = (int)WarehouseDocType.OutboundTransfer;
             }
             foreach (PickLine line in migration.NewRealm.All<PickLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 3; // Pick;
+                line.IntDocType = (int)WarehouseDocType.Pick;
             }
             foreach (PurchaseOrderLine line in migration.NewRealm.All<PurchaseOrderLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 7; // PurchaseOrder;
+                line.IntDocType = (int)WarehouseDocType.PurchaseOrder;
             }
             foreach (PurchaseReturnLine line in migration.NewRealm.All<PurchaseReturnLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 8; // PurchaseReturn;
+                line.IntDocType = (int)WarehouseDocType.PurchaseReturn;
             }
             foreach (PutAwayLine line in migration.NewRealm.All<PutAwayLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 2; // PutAway;
+                line.IntDocType = (int)WarehouseDocType.PutAway;
             }
             foreach (ReceiptLine line in migration.NewRealm.All<ReceiptLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 0; // Receipt;
+                line.IntDocType = (int)WarehouseDocType.Receipt;
             }
             foreach (SalesOrderLine line in migration.NewRealm.All<SalesOrderLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 5; // SalesOrder;
+                line.IntDocType = (int)WarehouseDocType.SalesOrder;
             }
             foreach (SalesReturnLine line in migration.NewRealm.All<SalesReturnLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 6; // SalesReturn;
+                line.IntDocType = (int)WarehouseDocType.SalesReturn;
             }
             foreach (ShipmentLine line in migration.NewRealm.All<ShipmentLine>())
             {
                 line.MaxQuantity = line.QtyOutstanding;
-                line.IntDocType = 1; // Shipment;
+                line.IntDocType = (int)WarehouseDocType.Shipment;
             }
         }
     }

@@ -696,7 +696,7 @@ namespace Warehouse.Services.Nav
             var labels = await svc.GetOptionLabels();
 
             // The server sends the labels as one string separated by semicolons; fewer than six
-            // parts throw, and with NavVersion 0 fewer than eight parts throw.
+            // parts throw, and with Nav2013 fewer than eight parts throw.
             var labelsList = labels.Split(';');
 
             return new OptionLabels()
@@ -707,10 +707,10 @@ namespace Warehouse.Services.Nav
                 Activity = labelsList[3],
                 Receipt = labelsList[4],
                 Shipment = labelsList[5],
-                Place = (int) AppSettings.ConnectionSettings.NavVersion == 0
+                Place = AppSettings.ConnectionSettings.NavVersion == NavVersionId.Nav2013
                     ? labelsList[6]
                     : "Place",
-                Take = (int) AppSettings.ConnectionSettings.NavVersion == 0
+                Take = AppSettings.ConnectionSettings.NavVersion == NavVersionId.Nav2013
                     ? labelsList[7]
                     : "Take"
             };

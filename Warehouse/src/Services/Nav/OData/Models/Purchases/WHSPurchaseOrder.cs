@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Purchases
     public class WHSPurchaseOrder : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 7;
+        public int IntDocType => (int)WarehouseDocType.PurchaseOrder;
         public string Description { get; set; }
         public bool Comment { get; set; }
         public string LocationCode { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Purchases
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Purchases
     public class WHSPurchaseOrderLine : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 7;
+        public int IntDocType => (int)WarehouseDocType.PurchaseOrder;
         public int LineNo { get; set; }
         public string LocationCode { get; set; }
 

@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Purchases
     public class WHSPurchaseReturn : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 8;
+        public int IntDocType => (int)WarehouseDocType.PurchaseReturn;
         public string Description { get; set; }
         public bool Comment { get; set; }
         public string QuestionnaireCode { get; set; }

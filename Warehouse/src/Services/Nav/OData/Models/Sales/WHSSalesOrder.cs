@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -10,7 +11,7 @@ namespace Warehouse.Services.Nav.OData.Models.Sales
     public class WHSSalesOrder : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 5;
+        public int IntDocType => (int)WarehouseDocType.SalesOrder;
         public string Description { get; set; }
         public bool Comment { get; set; }
         public string LocationCode { get; set; }

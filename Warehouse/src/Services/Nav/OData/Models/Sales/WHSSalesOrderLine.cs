@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Sales
@@ -10,7 +11,7 @@ namespace Warehouse.Services.Nav.OData.Models.Sales
     public class WHSSalesOrderLine : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 5;
+        public int IntDocType => (int)WarehouseDocType.SalesOrder;
         public int LineNo { get; set; }
         public string LocationCode { get; set; }
 

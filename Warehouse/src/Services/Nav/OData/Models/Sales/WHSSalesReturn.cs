@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Sales
     public class WHSSalesReturn : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 6;
+        public int IntDocType => (int)WarehouseDocType.SalesReturn;
         public string Description { get; set; }
         public bool Comment { get; set; }
         public string LocationCode { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Transfers
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Transfers
         /// <summary>
         /// Inbound transfers always use document type 10.
         /// </summary>
-        public int IntDocType => 10;
+        public int IntDocType => (int)WarehouseDocType.InboundTransfer;
         public string Description { get; set; }
         public bool Comment { get; set; }
 

@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -11,7 +12,7 @@ namespace Warehouse.Services.Nav.OData.Models.Transfers
     {
         public string No { get; set; }
 
-        public int IntDocType => 10;
+        public int IntDocType => (int)WarehouseDocType.InboundTransfer;
 
         public int LineNo { get; set; }
 

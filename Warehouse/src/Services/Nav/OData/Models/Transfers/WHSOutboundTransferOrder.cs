@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -10,7 +11,7 @@ namespace Warehouse.Services.Nav.OData.Models.Transfers
     public class WHSOutboundTransferOrder : ISyncNavModel
     {
         public string No { get; set; }
-        public int IntDocType => 9;
+        public int IntDocType => (int)WarehouseDocType.OutboundTransfer;
         public string Description { get; set; }
         public bool Comment { get; set; }
         public string LocationCode { get; set; }

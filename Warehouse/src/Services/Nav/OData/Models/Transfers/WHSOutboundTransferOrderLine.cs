@@ -1,3 +1,4 @@
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 using System;
 
@@ -11,7 +12,7 @@ namespace Warehouse.Services.Nav.OData.Models.Transfers
     {
         public string No { get; set; }
 
-        public int IntDocType => 9;
+        public int IntDocType => (int)WarehouseDocType.OutboundTransfer;
 
         public int LineNo { get; set; }
 

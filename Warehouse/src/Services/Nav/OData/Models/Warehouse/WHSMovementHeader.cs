@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -10,7 +11,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Type 6 maps to document type 13; every other value, including an unset 0, maps to 4.
         /// </summary>
-        public int IntDocType => IntType == 6 ? 13 : 4;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtMovement ? (int)WarehouseDocType.InvtMovement : (int)WarehouseDocType.Movement;
         public string Description { get; set; }
         public string LocationCode { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -12,7 +13,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// Must stay in step with the header's mapping so lines and header agree on the document
         /// type.
         /// </summary>
-        public int IntDocType => IntType == 6 ? 13 : 4;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtMovement ? (int)WarehouseDocType.InvtMovement : (int)WarehouseDocType.Movement;
         public int LineNo { get; set; }
 
         public string SourceNo { get; set; }

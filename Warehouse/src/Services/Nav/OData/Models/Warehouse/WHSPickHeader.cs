@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -11,7 +12,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Type 5 maps to document type 12; anything else to 3.
         /// </summary>
-        public int IntDocType => IntType == 5 ? 12 : 3;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtPick ? (int)WarehouseDocType.InvtPick : (int)WarehouseDocType.Pick;
         public string Description { get; set; }
         public string LocationCode { get; set; }
 

@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -11,7 +12,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Kept identical to the pick header mapping.
         /// </summary>
-        public int IntDocType => IntType == 5 ? 12 : 3;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtPick ? (int)WarehouseDocType.InvtPick : (int)WarehouseDocType.Pick;
         public int LineNo { get; set; }
         public string SourceNo { get; set; }
 

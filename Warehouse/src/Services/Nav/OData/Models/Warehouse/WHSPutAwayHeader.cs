@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -11,7 +12,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Type 4 maps to document type 11; anything else to 2.
         /// </summary>
-        public int IntDocType => IntType == 4 ? 11 : 2;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtPutAway ? (int)WarehouseDocType.InvtPutAway : (int)WarehouseDocType.PutAway;
         public string Description { get; set; }
         public string LocationCode { get; set; }
 

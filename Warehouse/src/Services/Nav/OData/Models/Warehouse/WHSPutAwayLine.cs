@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -8,7 +9,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         public string No { get; set; }
         public int IntType { get; set; }
 
-        public int IntDocType => IntType == 4 ? 11 : 2;
+        public int IntDocType => IntType == (int)ServicesHelper.ActivityType.InvtPutAway ? (int)WarehouseDocType.InvtPutAway : (int)WarehouseDocType.PutAway;
         public int LineNo { get; set; }
         public string SourceNo { get; set; }
 
@@ -56,8 +57,8 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// Document type 2, any IntType other than 4, locks lot and serial even without an
         /// assignment.
         /// </summary>
-        public bool LockedLotNo => IntDocType == 2 || !string.IsNullOrEmpty(AssignedLotNo);
-        public bool LockedSerialNo => IntDocType == 2 || !string.IsNullOrEmpty(AssignedSerialNo);
+        public bool LockedLotNo => IntDocType == (int)WarehouseDocType.PutAway || !string.IsNullOrEmpty(AssignedLotNo);
+        public bool LockedSerialNo => IntDocType == (int)WarehouseDocType.PutAway || !string.IsNullOrEmpty(AssignedSerialNo);
 
         public string SelectedBinCode { get; set; }
         public string SelectedLicensePlateId { get; set; } = "";

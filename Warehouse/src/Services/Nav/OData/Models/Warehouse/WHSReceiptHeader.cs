@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Receipts always use document type 0, with no type field to vary it.
         /// </summary>
-        public int IntDocType => 0;
+        public int IntDocType => (int)WarehouseDocType.Receipt;
 
         public string Description { get; set; }
         public string LocationCode { get; set; }

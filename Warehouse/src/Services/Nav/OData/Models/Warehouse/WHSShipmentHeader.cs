@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -9,7 +10,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         /// <summary>
         /// Shipments always use document type 1.
         /// </summary>
-        public int IntDocType => 1;
+        public int IntDocType => (int)WarehouseDocType.Shipment;
 
         public string Description { get; set; }
         public string LocationCode { get; set; }

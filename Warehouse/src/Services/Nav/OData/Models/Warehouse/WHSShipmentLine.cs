@@ -1,4 +1,5 @@
 using System;
+using Warehouse.Models;
 using Warehouse.Services.Nav.Base;
 
 namespace Warehouse.Services.Nav.OData.Models.Warehouse
@@ -8,7 +9,7 @@ namespace Warehouse.Services.Nav.OData.Models.Warehouse
         private decimal _qtyOutstanding;
 
         public string No { get; set; }
-        public int IntDocType => 1;
+        public int IntDocType => (int)WarehouseDocType.Shipment;
 
         public int LineNo { get; set; }
         public string SourceNo { get; set; }
