@@ -28,10 +28,10 @@ namespace Warehouse.Pages
         protected override void OnAppearing()
         {
 #if DEBUG
-            var check = (BindingContext as LoginViewModel)?.ClearCredentialsVisible ?? true;
+            var clearCredentialsVisible = (BindingContext as LoginViewModel)?.ClearCredentialsVisible ?? true;
 
-            ClearCredentialsButton.IsEnabled = check && (BindingContext as LoginViewModel).ControlsEnabled;
-            RestoreCredentialsButton.IsEnabled = !check && (BindingContext as LoginViewModel).ControlsEnabled;
+            ClearCredentialsButton.IsEnabled = clearCredentialsVisible && (BindingContext as LoginViewModel).ControlsEnabled;
+            RestoreCredentialsButton.IsEnabled = !clearCredentialsVisible && (BindingContext as LoginViewModel).ControlsEnabled;
 #endif
             AcceptLoginButton.IsEnabled = (BindingContext as LoginViewModel).ControlsEnabled;
         }

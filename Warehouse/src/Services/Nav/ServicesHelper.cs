@@ -338,9 +338,9 @@ namespace Warehouse.Services.Nav
 
             // This overload and the inventory ones open their own Realm instance rather than using
             // the field, so the write happens on the instance of the calling thread.
-            var _realm = Realm.GetInstance(App.RealmConfig);
+            var realm = Realm.GetInstance(App.RealmConfig);
 
-            _realm.Write(() =>
+            realm.Write(() =>
             {
                 line.ServerEntryNo = whsline.ServerEntryNo;
                 line.Modified = false;
@@ -387,9 +387,9 @@ namespace Warehouse.Services.Nav
                 result.AddRange(newlineNos);
             }
 
-            var _realm = Realm.GetInstance(App.RealmConfig);
+            var realm = Realm.GetInstance(App.RealmConfig);
 
-            _realm.Write(() =>
+            realm.Write(() =>
             {
                 foreach (var whsline in result)
                 {
@@ -422,9 +422,9 @@ namespace Warehouse.Services.Nav
             else
                 await svc.Update(whsline);
 
-            var _realm = Realm.GetInstance(App.RealmConfig);
+            var realm = Realm.GetInstance(App.RealmConfig);
 
-            _realm.Write(() =>
+            realm.Write(() =>
             {
                 line.ServerEntryNo = whsline.ServerEntryNo;
                 line.Modified = false;
@@ -471,9 +471,9 @@ namespace Warehouse.Services.Nav
                 result.AddRange(newlineNos);
             }
 
-            var _realm = Realm.GetInstance(App.RealmConfig);
+            var realm = Realm.GetInstance(App.RealmConfig);
 
-            _realm.Write(() =>
+            realm.Write(() =>
             {
                 foreach (var whsline in result)
                 {

@@ -219,7 +219,7 @@ namespace Warehouse.ViewModels.Questionnaires
 	        // Null is treated as an empty string, so the length and pattern checks never see null.
 	        if (value == null)
 		        value = "";
-			var empty = (string.IsNullOrEmpty(Answer?.Answer) && !string.IsNullOrEmpty(value)) || 
+			var requiredStatusUpdated = (string.IsNullOrEmpty(Answer?.Answer) && !string.IsNullOrEmpty(value)) || 
 			            (string.IsNullOrEmpty(value));
 
 			_textValue = value;
@@ -255,7 +255,7 @@ namespace Warehouse.ViewModels.Questionnaires
 			    Answer.DateValue = null;
 			    Answer.TimeValue = null;
 			});
-			UpdateSourceDocumentAndOrLine(empty);
+			UpdateSourceDocumentAndOrLine(requiredStatusUpdated);
 			OnAnswerUpdated();
         }
 
@@ -263,7 +263,7 @@ namespace Warehouse.ViewModels.Questionnaires
         {
 			// True while the answer has not yet been added to the store, that is, on its first
 			// save.
-			var tracked = Answer?.IsManaged == false;
+			var requiredStatusUpdated = Answer?.IsManaged == false;
 	        _numericValue = value;
 
 			if (Answer == null || Question == null)
@@ -289,7 +289,7 @@ namespace Warehouse.ViewModels.Questionnaires
 			    Answer.DateValue = null;
 			    Answer.TimeValue = null;
 			});
-			UpdateSourceDocumentAndOrLine(tracked);
+			UpdateSourceDocumentAndOrLine(requiredStatusUpdated);
 			OnAnswerUpdated();
         }
 
@@ -297,7 +297,7 @@ namespace Warehouse.ViewModels.Questionnaires
         {
 			// True when the date switches between empty and set, which can change the
 			// questionnaire status.
-			var tracked = (_dateValue == null && value != null) || (_dateValue != null && value == null);
+			var requiredStatusUpdated = (_dateValue == null && value != null) || (_dateValue != null && value == null);
 			_dateValue = value;
             
             if (Answer == null || Question == null)
@@ -323,13 +323,13 @@ namespace Warehouse.ViewModels.Questionnaires
 			    Answer.DateValue = value;
 			    Answer.TimeValue = null;
 			});
-			UpdateSourceDocumentAndOrLine(tracked);
+			UpdateSourceDocumentAndOrLine(requiredStatusUpdated);
 			OnAnswerUpdated();
         }
 
         private void SetTimeValue(TimeSpan? value)
         {
-			var tracked = (_timeValue == null && value != null) || (_timeValue != null && value == null);
+			var requiredStatusUpdated = (_timeValue == null && value != null) || (_timeValue != null && value == null);
 			_timeValue = value;
             
             if (Answer == null || Question == null)
@@ -357,7 +357,7 @@ namespace Warehouse.ViewModels.Questionnaires
 			    Answer.DateValue = null;
 			    Answer.TimeValue = dateTime;
 			});
-			UpdateSourceDocumentAndOrLine(tracked);
+			UpdateSourceDocumentAndOrLine(requiredStatusUpdated);
 			OnAnswerUpdated();
         }
 
@@ -410,21 +410,21 @@ namespace Warehouse.ViewModels.Questionnaires
         {
 	        var min = Question.MinValue;
 	        var max = Question.MaxValue;
-	        var maxOnly = Question.NumberValidationType == NumberValidationType.MaxValue ||
+	        var checkMax = Question.NumberValidationType == NumberValidationType.MaxValue ||
 	                      Question.NumberValidationType == NumberValidationType.Range;
-	        var minOnly = Question.NumberValidationType == NumberValidationType.MinValue ||
+	        var checkMin = Question.NumberValidationType == NumberValidationType.MinValue ||
 	                      Question.NumberValidationType == NumberValidationType.Range;
 	        // With servers below compatibility version 70200, any non-zero min or max is enforced
 	        // at both ends, whatever the validation type.
 	        var transitionalCheck = AppSettings.RemoteServerCompatibilityVersion < 70200 &&
 	                                (min != decimal.Zero || max != decimal.Zero);
-	        minOnly |= transitionalCheck;
-	        maxOnly |= transitionalCheck;
-	        var minNumber = minOnly
+	        checkMin |= transitionalCheck;
+	        checkMax |= transitionalCheck;
+	        var minNumber = checkMin
 		        ? min
 		        : new decimal(-999999999999999);
 	        // Without a configured bound, the limit is plus or minus 999,999,999,999,999.
-	        var maxNumber = maxOnly ? max : new decimal(999999999999999);
+	        var maxNumber = checkMax ? max : new decimal(999999999999999);
 
             if (number < minNumber || number > maxNumber)
             {

@@ -17,12 +17,12 @@ namespace Warehouse.Services.Nav.Base
             {
                 return;
             }
-            var mappedObject = me.GetType();
+            var targetType = me.GetType();
             foreach (var pSource in nvobject.GetType().GetProperties())
             {
                 if (!pSource.CanRead) continue;
 
-                var pDest = mappedObject.GetProperty(pSource.Name);
+                var pDest = targetType.GetProperty(pSource.Name);
                 if (pDest == null) continue;
                 if (!pDest.CanWrite) continue;
                 // Private setters are skipped, so fields that only the local side sets keep their

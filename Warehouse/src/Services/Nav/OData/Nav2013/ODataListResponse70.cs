@@ -9,7 +9,7 @@ namespace Warehouse.Services.Nav.OData.Nav2013
     public class ODataListResponse70<T>
     {
         [JsonProperty("d")]
-        public DummyDataClass70<T> Data { get; set; }
+        public ODataResults70<T> Data { get; set; }
 
         public ODataListResponse<T> AsODataListResponse()
         {
@@ -22,7 +22,7 @@ namespace Warehouse.Services.Nav.OData.Nav2013
         }
     }
 
-    public class DummyDataClass70<T>
+    public class ODataResults70<T>
     {
         private List<T> _pageData;
         [JsonProperty("results")]
