@@ -1322,16 +1322,16 @@ namespace Warehouse.ViewModels
             switch (SelectedOrder)
             {
                 case OrderType.Bin:
-                    orderedQuery = query.OrderBy(ubi => ubi.BinCode);
+                    orderedQuery = query.OrderBy(ln => ln.BinCode);
                     break;
                 case OrderType.ProductName:
-                    orderedQuery = query.OrderBy(nam => nam.Description);
+                    orderedQuery = query.OrderBy(ln => ln.Description);
                     break;
                 case OrderType.ProductCode:
-                    orderedQuery = query.OrderBy(co => co.ItemNo);
+                    orderedQuery = query.OrderBy(ln => ln.ItemNo);
                     break;
                 default:
-                    orderedQuery = query.OrderBy(sor => sor.Sorting);
+                    orderedQuery = query.OrderBy(ln => ln.Sorting);
                     break;
             }
 

@@ -161,23 +161,23 @@ namespace Warehouse.ViewModels
             switch (type)
             {
                 case WarehouseDocType.Receipt:
-                    ReceiptHeader rHeader = _realm.All<ReceiptHeader>().Where(rh => rh.No == docNo).FirstOrDefault();
+                    ReceiptHeader rHeader = _realm.All<ReceiptHeader>().Where(doc => doc.No == docNo).FirstOrDefault();
                     await ShowDetailsFor(rHeader);
                     break;
                 case WarehouseDocType.PutAway:
-                    PutAwayHeader pawHeader = _realm.All<PutAwayHeader>().Where(rh => rh.No == docNo).FirstOrDefault();
+                    PutAwayHeader pawHeader = _realm.All<PutAwayHeader>().Where(doc => doc.No == docNo).FirstOrDefault();
                     await ShowDetailsFor(pawHeader);
                     break;
                 case WarehouseDocType.Pick:
-                    PickHeader pHeader = _realm.All<PickHeader>().Where(rh => rh.No == docNo).FirstOrDefault();
+                    PickHeader pHeader = _realm.All<PickHeader>().Where(doc => doc.No == docNo).FirstOrDefault();
                     await ShowDetailsFor(pHeader);
                     break;
                 case WarehouseDocType.Movement:
-                    MovementHeader mHeader = _realm.All<MovementHeader>().Where(rh => rh.No == docNo).FirstOrDefault();
+                    MovementHeader mHeader = _realm.All<MovementHeader>().Where(doc => doc.No == docNo).FirstOrDefault();
                     await ShowDetailsFor(mHeader);
                     break;
                 case WarehouseDocType.Shipment:
-                    ShipmentHeader sHeader = _realm.All<ShipmentHeader>().Where(rh => rh.No == docNo).FirstOrDefault();
+                    ShipmentHeader sHeader = _realm.All<ShipmentHeader>().Where(doc => doc.No == docNo).FirstOrDefault();
                     await ShowDetailsFor(sHeader);
                     break;
                 case WarehouseDocType.SalesOrder:
