@@ -155,7 +155,7 @@ namespace Warehouse.Helpers
             // The parent is excluded as well as the line itself, so a subline does not clash with
             // the parent it was copied from. The search covers every location, because only No,
             // item, action and serial are compared.
-            var otherLine = _realm.All<LN>()
+            return _realm.All<LN>()
                 .Where(ln =>
                     ln.No == line.No
                     && ln.Id != line.Id
@@ -164,10 +164,8 @@ namespace Warehouse.Helpers
                     && ln.ActionType == line.ActionType
                     && ln.SerialNo == line.SerialNo)
                 .ToList()
-                .FirstOrDefault(ln => ln.SelectedQuantity > 0);
-
-            // Every match is checked, so the serial counts as used when any match has quantity.
-            return otherLine != null && otherLine.SelectedQuantity > 0;
+                // Every match is checked, so the serial counts as used when any match has quantity.
+                .Any(ln => ln.SelectedQuantity > 0);
         }
 
         /// <summary>
