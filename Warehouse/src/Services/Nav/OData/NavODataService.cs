@@ -75,7 +75,8 @@ namespace Warehouse.Services.Nav.OData
 
         public async Task<ODataListResponse<T>> GetPage(int page, List<ODataFilter> filters)
         {
-            return await GetPage(page, filters);
+            // Without a page size, pages hold as many rows as a sync page: 10000 with ODataV4, else 1000.
+            return await GetPage(page, filters, ConnectionSettings.ODataV4 ? 10000 : 1000);
 
 
         }
