@@ -23,6 +23,7 @@ namespace NavServer
     {
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         private static readonly Regex ContainsTerm = new Regex(@"^contains\(\s*(\w+)\s*,\s*(.+?)\s*\)$", RegexOptions.IgnoreCase);
+        private static readonly Regex SubstringOfTerm = new Regex(@"^substringof\(\s*('.*?')\s*,\s*(\w+)\s*\)$", RegexOptions.IgnoreCase);
         private static readonly Regex CompareTerm = new Regex(@"^(\w+)\s+(eq|ne|gt|ge|lt|le)\s+(.+)$", RegexOptions.IgnoreCase);
 
         private readonly List<HttpListener> _listeners = new List<HttpListener>();
@@ -122,7 +123,7 @@ namespace NavServer
                 }
                 else if (odata >= 0 && request.HttpMethod == "GET")
                 {
-                    (status, body) = OData(user, path.Skip(odata + 1).ToArray(), query);
+                    (status, body) = OData(user, path.Skip(odata + 1).ToArray(), query, Store.Eq(path[odata], "OData"));
                 }
                 else if (ws >= 0 && request.HttpMethod == "POST")
                 {
@@ -183,9 +184,9 @@ namespace NavServer
         }
 
         /// <summary>
-        /// path holds the segments after "ODataV4": Company, or Company('name') and the entity set.
+        /// path holds the segments after "ODataV4" (or "OData", OData v3): Company, or Company('name') and the entity set.
         /// </summary>
-        private (int, string) OData(string user, string[] path, string query)
+        private (int, string) OData(string user, string[] path, string query, bool v3)
         {
             List<JsonObject> rows;
             if (path.Length == 1 && Store.Eq(path[0], "Company"))
@@ -211,7 +212,7 @@ namespace NavServer
             {
                 if (options.TryGetValue("$filter", out var filter) && filter.Trim() != "")
                 {
-                    var terms = SplitAnd(filter).Select(Term).ToList();
+                    var terms = SplitAnd(filter).Select(term => Term(term, v3)).ToList();
                     rows = rows.Where(r => terms.All(t => t(r))).ToList();
                 }
                 var skip = options.TryGetValue("$skip", out var s) ? int.Parse(s, CultureInfo.InvariantCulture) : 0;
@@ -250,22 +251,24 @@ namespace NavServer
         }
 
         /// <summary>
-        /// One filter term: Field eq|ne|gt|ge|lt|le value, or contains(Field, 'text'). Texts compare without regard to case.
+        /// One filter term: Field eq|ne|gt|ge|lt|le value, or contains(Field, 'text'); OData v3 has substringof('text', Field)
+        /// instead of contains. Texts compare without regard to case.
         /// </summary>
-        private static Func<JsonObject, bool> Term(string term)
+        private static Func<JsonObject, bool> Term(string term, bool v3)
         {
-            while (term.StartsWith("(") && term.EndsWith(")") && !ContainsTerm.IsMatch(term))
+            var function = v3 ? SubstringOfTerm : ContainsTerm;
+            while (term.StartsWith("(") && term.EndsWith(")") && !function.IsMatch(term))
                 term = term.Substring(1, term.Length - 2).Trim();
-            var contains = ContainsTerm.Match(term);
+            var contains = function.Match(term);
             if (contains.Success)
             {
-                var field = contains.Groups[1].Value;
-                var text = Literal(contains.Groups[2].Value) as string ?? throw new NavFault($"contains() needs a text in '{term}'.");
+                var field = contains.Groups[v3 ? 2 : 1].Value;
+                var text = Literal(contains.Groups[v3 ? 1 : 2].Value) as string ?? throw new NavFault($"contains() needs a text in '{term}'.");
                 return row => Value(row, field).Contains(text, StringComparison.OrdinalIgnoreCase);
             }
             var compare = CompareTerm.Match(term);
             if (!compare.Success)
-                throw new NavFault($"The filter term '{term}' is not supported (use eq, ne, gt, ge, lt, le, contains and 'and').");
+                throw new NavFault($"The filter term '{term}' is not supported (use eq, ne, gt, ge, lt, le, {(v3 ? "substringof" : "contains")} and 'and').");
             var name = compare.Groups[1].Value;
             var op = compare.Groups[2].Value.ToLowerInvariant();
             var literal = Literal(compare.Groups[3].Value);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Text.Json.Nodes;
 using Warehouse.Resources;
 using Xunit;
@@ -44,6 +45,19 @@ namespace Warehouse.Tests
             Assert.DoesNotContain("1000 |", byDescription);
             Assert.Contains("MAIN | A-02 |  12  | LOT-A | CAN", s.Do("tap 1"));
             Assert.Contains(WarehouseStrings.UnknownItem, s.Do("scan NOSUCH"));
+        }
+
+        [Fact]
+        public void ItemSearchOnAnODataV3ServiceFindsItems()
+        {
+            using var s = new Session();
+            File.WriteAllText(Path.Combine(s.DataDir, "preferences.json"), "{\"ODataV4\": false}");
+            s.SignIn();
+            s.Do("tap EAST");
+            s.Do("tap MAIN");
+            s.Do("tap Info");
+            s.Do("tap " + WarehouseStrings.ItemSearch);
+            Assert.Contains("1200 | Wall Paint White", s.Do("type SearchDescription paint"));
         }
 
         [Fact]

@@ -69,7 +69,8 @@ namespace Warehouse.Services.Nav.OData
                 CompanyName = this.CompanyName,
                 ODataBaseURL = this.ODataBaseURL,
                 ServiceName = name,
-                Tenant = this.TenantName
+                Tenant = this.TenantName,
+                ODataVersion = ConnectionSettings.ODataV4 ? 4 : 3
             };
         }
 

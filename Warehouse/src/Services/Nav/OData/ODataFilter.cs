@@ -12,6 +12,8 @@ namespace Warehouse.Services.Nav.OData
 
         public ODataFilterType FilterType { get; set; }
 
+        public int ODataVersion { get; set; } = 4;
+
         public string UrlQueryString
         {
             get
@@ -67,8 +69,9 @@ namespace Warehouse.Services.Nav.OData
 
                     case ODataFilterType.Contains:
                         // For example, Field "Description" with "box" gives "contains(Description,
-                        // 'box')".
-                        return "contains(" + Field + ", " + strValue + ")";
+                        // 'box')". OData v3 has no contains(): there it is "substringof('box',
+                        // Description)".
+                        return ODataVersion < 4 ? "substringof(" + strValue + ", " + Field + ")" : "contains(" + Field + ", " + strValue + ")";
 
                     default:
 

@@ -43,7 +43,9 @@ namespace Warehouse.Services.Nav.OData
 
             var queryParams = new List<string>();
 
-            // Filters are combined with AND only. There is no way to express OR here.
+            // Filters are combined with AND only. There is no way to express OR here. Each is
+            // written in this URL's OData version.
+            Filters?.ForEach(fl => fl.ODataVersion = ODataVersion);
             var filterString = Filters == null ? null : string.Join(" and ", Filters.Select(fl => fl.UrlQueryString));
             if (!string.IsNullOrWhiteSpace(filterString))
             {
