@@ -1067,8 +1067,8 @@ namespace Warehouse.Controls
 
         /// <summary>
         /// Subscribes to the hardware scanners while a binding context is set and unsubscribes when
-        /// it is cleared. The flag prevents double subscription. Only scanners listed in
-        /// App.BarcodeScanners at that moment are subscribed.
+        /// it is cleared or its page is popped. The flag prevents double subscription. Only scanners
+        /// listed in App.BarcodeScanners at that moment are subscribed.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
@@ -1103,6 +1103,11 @@ namespace Warehouse.Controls
 
             foreach (var scanner in App.BarcodeScanners) {
                 scanner.BarcodeScanned += OnBarcodeScanned;
+            }
+            // A popped page keeps its binding context, so the scanners let it go when its page
+            // model hears that it was popped.
+            if (BindingContext is FreshMvvm.FreshBasePageModel pageModel) {
+                pageModel.PageWasPopped += (sender, e) => StopListeningToScanningEvents();
             }
             _listeningToScanningEvents = true;
         }
