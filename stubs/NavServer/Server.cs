@@ -22,8 +22,8 @@ namespace NavServer
     public class Server : IDisposable
     {
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private static readonly Regex ContainsTerm = new Regex(@"^contains\(\s*(\w+)\s*,\s*(.+?)\s*\)$", RegexOptions.IgnoreCase);
-        private static readonly Regex SubstringOfTerm = new Regex(@"^substringof\(\s*('.*?')\s*,\s*(\w+)\s*\)$", RegexOptions.IgnoreCase);
+        private static readonly Regex ContainsTerm = new Regex(@"^contains\(\s*(?<field>\w+)\s*,\s*(?<text>.+?)\s*\)$", RegexOptions.IgnoreCase);
+        private static readonly Regex SubstringOfTerm = new Regex(@"^substringof\(\s*(?<text>'.*?')\s*,\s*(?<field>\w+)\s*\)$", RegexOptions.IgnoreCase);
         private static readonly Regex CompareTerm = new Regex(@"^(\w+)\s+(eq|ne|gt|ge|lt|le)\s+(.+)$", RegexOptions.IgnoreCase);
 
         private readonly List<HttpListener> _listeners = new List<HttpListener>();
@@ -262,8 +262,8 @@ namespace NavServer
             var contains = function.Match(term);
             if (contains.Success)
             {
-                var field = contains.Groups[v3 ? 2 : 1].Value;
-                var text = Literal(contains.Groups[v3 ? 1 : 2].Value) as string ?? throw new NavFault($"contains() needs a text in '{term}'.");
+                var field = contains.Groups["field"].Value;
+                var text = Literal(contains.Groups["text"].Value) as string ?? throw new NavFault($"contains() needs a text in '{term}'.");
                 return row => Value(row, field).Contains(text, StringComparison.OrdinalIgnoreCase);
             }
             var compare = CompareTerm.Match(term);
